@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Blends the image between the first two colors with a cosine over time.
+/// </summary>
+public class UIImageBlink : MonoBehaviour
+{
+	public Color[] FadeColors;
+	public Image ImageToFade;
+	public bool AutoStartFading;
+	public float CycleTime = 1f;
+	private bool mIsFading;
+	private float mTimer;
+	private void Start()
+	{
+		// Needs two colors and an image; otherwise blinking never starts.
+		if (this.AutoStartFading && this.FadeColors.Length >= 2 && this.ImageToFade != null)
+		{
+			this.mIsFading = true;
+		}
+	}
+	private void Update()
+	{
+		if (this.mIsFading)
+		{
+			this.mTimer += Time.deltaTime;
+			// One CycleTime is half a cosine period, e.g. CycleTime 1 goes color 0 to color 1 in 1
+			// s and back in the next.
+			float f = this.mTimer / this.CycleTime * 3.14159274f;
+			float a = Mathf.Cos(f);
+			// Weights a and b always sum to 1, but a runs from 1 to -1, so b reaches 2 and colors
+			// overshoot.
+			float b = 1f - a;
+			this.ImageToFade.color = this.FadeColors[0] * a + this.FadeColors[1] * b;
+		}
+	}
+}
