@@ -10,19 +10,6 @@ public struct AudioDataIc
 }
 
 [System.Serializable]
-public struct AudioCurrentlyPlayingIc
-{
-    public AudioSource mAudioSource;
-    public float mNonPlayingTimer;
-
-    public AudioCurrentlyPlayingIc(AudioSource pAudioSource)
-    {
-        mAudioSource = pAudioSource;
-        mNonPlayingTimer = 0;
-    }
-}
-
-[System.Serializable]
 public struct AudioFadeDataIc
 {
     public AudioSource mAudioSource;
@@ -610,7 +597,7 @@ public class AudioManager : MonoBehaviour
         return _mInstance._PlaySfxLooped(pSoundID, _mInstance.mMaxSimultaneousPlayOfSameSfx, pDelay);
     }
 
-    static public AudioSource PlayMusic(string pSoundID, bool pLoop, float pDelay = 0)
+    static public AudioSource PlayMusic(string pSoundID, bool pLoop = false, float pDelay = 0)
     {
         if (_mInstance != null)
         {
@@ -620,7 +607,7 @@ public class AudioManager : MonoBehaviour
         return null;
     }
 
-    static public void Fade(string pSoundID, float pFadeTimer, bool pFadeOut, float pDelay = 0)
+    static public void Fade(string pSoundID, float pFadeTimer, bool pFadeOut = false, float pDelay = 0)
     {
         if (_mInstance != null)
         {

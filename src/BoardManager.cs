@@ -701,7 +701,7 @@ public class BoardManager : MonoBehaviour
 
                     else if (prop.mSquareType == SquareType.LOCK_HOLY_WATER)
                     {
-                        square.mSquareData.mLockRuneType = ((int)ERuneType.RuneHolyWater);// OBSTRUCTED, not STONE eg
+                        square.mSquareData.mLockRuneType = (RuneIds.RUNE_HOLY_WATER);// OBSTRUCTED, not STONE eg
                     }
                 }
 
@@ -1156,7 +1156,7 @@ public class BoardManager : MonoBehaviour
                         // Flipped squares change type, so the next frame no longer sees them and
                         // the event is not raised again by the same squares.
                         countHolyWater = true;
-                        int runeType = (int)ERuneType.RuneHolyWater;
+                        int runeType = RuneIds.RUNE_HOLY_WATER;
                         PlayStatsIc stats = GameManagerIc.GetPlayStats();
 
                         // A holy water lock opens only once at least one holy water match is

@@ -83,7 +83,7 @@ public class EffectMatchMadeLife : MonoBehaviour, IPoolable
         VelocityMin = ratio * VelocityMax + (1 - ratio) * VelocityMin;
     }
 
-    public void SetText(string pText, bool pReverse)
+    public void SetText(string pText, bool pReverse = false)
     {
         if (mTMesh == null)
         {

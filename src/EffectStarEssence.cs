@@ -194,7 +194,7 @@ public class EffectStarEssence : MonoBehaviour, IPoolable
         mMoveTimeTotal = pTime;
     }
     
-    public void Fade(bool pFadeIn, float pTimer, float pDelay)
+    public void Fade(bool pFadeIn, float pTimer, float pDelay = 0f)
     {
         if (pFadeIn)
         {

@@ -2,27 +2,32 @@ using UnityEngine;
 
 public enum GameWinningCondition
 {
-    CLEAR,
-    POINTS,
-    TIME_LIMIT,
-    TIME_POINTS,
-    TIME_CLEAR
+    CLEAR_ALL_TILES = 0,
+    MATCH_RUNES = 1,
+    REACH_SCORE = 2,
+    MAKE_RUNE_FALL = 3,
+    NONE = 4,
+    CLEAR = CLEAR_ALL_TILES,
+    POINTS = REACH_SCORE,
+    TIME_POINTS = 5,
+    TIME_CLEAR = 6
 }
 
+/// <summary>
+/// MOVES, TIMED and NONE follow the options/difficulty toggle order and the editor dropdown
+/// (0 moves, 1 time, 2 endless). MOVE_LIMIT, LIMITED_MOVES and STANDARD (a move limit taken
+/// from mLoseVals[0]) are other names of MOVES; TIME_LIMIT is TIMED.
+/// </summary>
 public enum GameLoseCondition
 {
-    NONE,
-    TIME_LIMIT,
-    HEARTS
-}
-
-public class PlayStatsIc
-{
-    public int mStars;
-    public int mPoints;
-    public float mTimeElapsed;
-    public int mTapCount;
-    public int mThingsCleared;
+    MOVES = 0,
+    TIMED = 1,
+    NONE = 2,
+    HEARTS = 3,
+    MOVE_LIMIT = MOVES,
+    LIMITED_MOVES = MOVES,
+    STANDARD = MOVES,
+    TIME_LIMIT = TIMED
 }
 
 public class GameDataIc

@@ -170,4 +170,12 @@ public class GameEventManagerIc : MonoBehaviour
     {
         _mInstance._EnqueueEvent(pEventType, pEventData);
     }
+
+    /// <summary>
+    /// Several values for one event: the handler reads mEventData as object[] in call order.
+    /// </summary>
+    static public void EnqueueEvent(string pEventType, params object[] pEventData)
+    {
+        _mInstance._EnqueueEvent(pEventType, pEventData);
+    }
 }

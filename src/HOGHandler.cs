@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Lean.Touch;
 using UnityEngine;
 
 public class HOGHandler : MonoBehaviour

@@ -155,7 +155,7 @@ public class HelpersGame
     }
 
     /// ---------------------------------------------------------------------
-    public static void ApplyFlipEffect(Square pSquare, int pDir, bool pExploder, bool pStarEssence, bool pFlipStickyToo)
+    public static void ApplyFlipEffect(Square pSquare, int pDir, bool pExploder, bool pStarEssence, bool pFlipStickyToo = false)
 	{
 		// The flags gate which guarded types a flip effect may hit: star essence, exploder and
 		// sticky squares are flipped only when their flag is set, while obstructed squares always

@@ -81,17 +81,17 @@ public class LevelDataMananger : MonoBehaviour
         lLvlData.mLoseVals[1] = 600.0f;
         lLvlData.mBackGroundImg = "sc0_village_gate";
         lLvlData.mBorderImgSet = "Bamboo";
-        lLvlData.mWinningRunes = new int[] { (int)RuneType.BLUE, (int)RuneType.PINK };
+        lLvlData.mWinningRunes = new int[] { RuneIds.RUNE_001, RuneIds.RUNE_002 };
         lLvlData.mWinningRuneNumber = new int[] { 20, 40 };
         lLvlData.mPercentChanceOfSpawningModifedRunes = 4.0f;
         lLvlData.mMaxModifiedRunesInPlay = 7;
-        lLvlData.mAllowedSpecialRunes =  new int[] { (int) RuneType.BLAST, (int) RuneType.FIREWORK };
+        lLvlData.mAllowedSpecialRunes =  new int[] { RuneIds.RUNE_BOMB, RuneIds.RUNE_BOMB_BIG };
         // Entries run parallel to the max-count and percentage arrays; -1 means no limit, so here
         // only the last rune is capped at 6 in play with 4 percent spawn chance.
-        lLvlData.mAllowedNormalRunes = new int[]        { (int)RuneType.BLUE, (int)RuneType.PINK, (int)RuneType.GREEN, (int)RuneType.YELLOW, (int)RuneType.BAOJIA, (int)RuneType.BAOJIA, (int)RuneType.FISH };
+        lLvlData.mAllowedNormalRunes = new int[]        { RuneIds.RUNE_001, RuneIds.RUNE_002, RuneIds.RUNE_003, RuneIds.RUNE_004, RuneIds.RUNE_005, RuneIds.RUNE_005, RuneIds.RUNE_006 };
         lLvlData.mAllowedNormalMaxCount = new int[]     { -1, -1, -1, -1, -1, -1, 6 };
         lLvlData.mAllowedNormalRunePercentages = new float[] { -1, -1, -1, -1, -1, -1, 4.0f };
-        lLvlData.mAllowedRuneModifiers = new uint[] { (uint)RuneModifier.C_CLOSED, (uint)RuneModifier.C_HEAVY, (uint)RuneModifier.C_CHAINED, (uint)RuneModifier.C_ICE, (uint)RuneModifier.C_SAND };
+        lLvlData.mAllowedRuneModifiers = new uint[] { RuneModifiers.RUNEMODIF_VERT_MATCHER, RuneModifiers.RUNEMODIF_HORIZ_MATCHER, RuneModifiers.RUNEMODIF_CLEAR_COLUMN, RuneModifiers.RUNEMODIF_CLEAR_ROW, RuneModifiers.RUNEMODIF_BOMB };
 
         // Row-major 19 by 14 grid, index = y * 19 + x; for example x 3, y 2 is index 41.
         lLvlData.mSquareData = new SquareProps[19 * 14];
@@ -113,7 +113,7 @@ public class LevelDataMananger : MonoBehaviour
                 {
                     lProps.mSquareType = SquareType.COVERED;
                 }
-                lProps.mProperties = (uint)SquareProperty.NONE;
+                lProps.mProperties = SquareProperties.SQUARE_NORMAL;
 
                 lLvlData.mSquareData[lIx++] = lProps;
             }
@@ -133,10 +133,10 @@ public class LevelDataMananger : MonoBehaviour
         lLvlData.mLoseVals[1] = 600.0f;
         lLvlData.mBackGroundImg = "sc0_village_gate";
         lLvlData.mBorderImgSet = "Bamboo";
-        lLvlData.mWinningRunes = new int[] { (int)RuneType.BLUE, (int)RuneType.PINK };
+        lLvlData.mWinningRunes = new int[] { RuneIds.RUNE_001, RuneIds.RUNE_002 };
         lLvlData.mWinningRuneNumber = new int[] { 20, 40 };
-        lLvlData.mAllowedSpecialRunes = new int[] { (int)RuneType.BLAST };
-        lLvlData.mAllowedNormalRunes = new int[] { (int)RuneType.BLUE, (int)RuneType.PINK, (int)RuneType.GREEN, (int)RuneType.YELLOW, (int)RuneType.EMERALD, (int)RuneType.BAOJIA };
+        lLvlData.mAllowedSpecialRunes = new int[] { RuneIds.RUNE_BOMB };
+        lLvlData.mAllowedNormalRunes = new int[] { RuneIds.RUNE_001, RuneIds.RUNE_002, RuneIds.RUNE_003, RuneIds.RUNE_004, RuneIds.RUNE_007, RuneIds.RUNE_005 };
         // One zero entry rather than an empty array.
         lLvlData.mAllowedRuneModifiers = new uint[1];
         lLvlData.mAllowedNormalMaxCount = new int[] { -1, -1, -1, -1, -1, -1 };
@@ -160,7 +160,7 @@ public class LevelDataMananger : MonoBehaviour
                 {
                     lProps.mSquareType = SquareType.COVERED;
                 }
-                lProps.mProperties = (uint)SquareProperty.NONE;
+                lProps.mProperties = SquareProperties.SQUARE_NORMAL;
 
                 lLvlData.mSquareData[lIx++] = lProps;
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameDataEditor;
 
 /// <summary>
 /// Drives one puzzle level as a state machine polled in Update; static accessors go through the
@@ -23,7 +22,8 @@ public class MiniGameManager : MonoBehaviour
 		StartRemoveBoard, //remove the gameboard 
 		RemovingBoard,
 		FadeOut,
-		End
+		End,
+		GameWon = GamePlay // the HUD shows the round's progress from GamePlay on (UIHud)
 	}
 	/// <summary>
 	/// Overwritten by each Awake; static calls before Awake or after destruction dereference
@@ -197,7 +197,7 @@ public class MiniGameManager : MonoBehaviour
 							GameObject lBoardObj = (GameObject)GameObject.Instantiate(mMemoryCardPrefab);
 							MemoryBoardManager lBoardMngr = lBoardObj.GetComponent<MemoryBoardManager>();
 							// Difficulty index 1 gives the 6x5 grid, any other index 4x6.
-							lBoardMngr.mGridSize = (lDiffIx == 1 ? MemoryBoardManager.GridSize.Grid_6x5 : MemoryBoardManager.GridSize.Grid_4x6);
+							lBoardMngr.mGridSize = (lDiffIx == 1 ? MemoryBoardManager.GridSize.Max : MemoryBoardManager.GridSize.Mid);
 							lBoardMngr.Init();
 							
 							mMemoryBoardManager = lBoardMngr; 

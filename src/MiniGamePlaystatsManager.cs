@@ -239,7 +239,7 @@ public class MiniGamePlaystatsManager : MonoBehaviour
             playStats.mPlrSaveData.mPlayerStats.mCountLevelsCompleted = curLevel;
         }
 
-        playStats.mPlrSaveData.mResources[(int)PlayerResourceTypes.STAR_ESSENCE] += playStats.mStarEssenceObtained;
+        playStats.mPlrSaveData.mResources[GenDefs.RES_STAR_ESSENCE] += playStats.mStarEssenceObtained;
 
         // Do stats for level
         while (playStats.mPlrSaveData.mPlayerStats.mLevelStats.Count <= curLevel)

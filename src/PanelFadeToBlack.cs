@@ -2,7 +2,6 @@ using UnityEngine;
 using System; // For the Action and Func classes
 using UnityEngine.UI; // For the Text class
 using I2.Loc;
-using LitJson;
 
 /// <summary>
 /// Full-screen black overlay on a CanvasGroup; fading out deactivates the object once the fade and
@@ -56,7 +55,7 @@ public class PanelFadeToBlack : MonoBehaviour
 		aCanvasGrp.blocksRaycasts = bInteractible;
 	}
 
-	public void Fade(bool pFadeIn, float pTimer, float pDelay)
+	public void Fade(bool pFadeIn, float pTimer, float pDelay = 0f)
 	{
 		if (pFadeIn) {
 			gameObject.SetActive(true);

@@ -2,7 +2,6 @@ using UnityEngine;
 using System; // For the Action and Func classes
 using UnityEngine.UI; // For the Text class
 using I2.Loc;
-using LitJson;
 using UnityEngine.EventSystems;
 
 public class PanelIndividualAchievements : MonoBehaviour, IPointerClickHandler

@@ -29,7 +29,8 @@ public class PlayHandler : MonoBehaviour
 	{
 		None, Waiting, Loading, GamePlay, WinDisplay, StatsDisplay,
 		LooseChoice, StartRemoveBoard, RemovingBoard,
-		WaitForStateChange, FadeOut, End
+		WaitForStateChange, FadeOut, End,
+		GameWon = GamePlay // the HUD shows the round's progress from GamePlay on (UIHud)
 	}
 	
 	void Awake ()

@@ -550,6 +550,21 @@ private void Start()
 		return false;
 	}
 
+	// Rune ids that trigger an effect when the rune is removed (RuneIds numbers).
+	public const int RAINBOW = RuneIds.RUNE_DESTRY_ALL_OFTYPE;
+
+	public const int PLAIN_BOMB = RuneIds.RUNE_BOMB;
+
+	public const int BOMB_BIG = RuneIds.RUNE_BOMB_BIG;
+
+	public const int TRANSFORMED_BOMB = RuneIds.RUNE_EXPLODER;
+
+	// Adds a used move (or 10 s): the death rune, shown as -1.
+	public const int ADJUST_MOVES_UP = RuneIds.RUNE_DEATH;
+
+	// Gives back a move (or 10 s): the life rune, shown as +1.
+	public const int ADJUST_MOVES_DOWN = RuneIds.RUNE_LIFE;
+
 	public Rune.RuneData mRuneData;
 
 	public Material RuneSelectedMaterial;
@@ -676,6 +691,64 @@ private void Start()
 		public const int AutoMatched = 32;
 
 		public const int MarkedForDestruction = 64;
+	}
+
+	/// <summary>
+	/// Bits of mFlags (modifiers, the RuneModifiers bits) and of mProps (the RuneProps bits).
+	/// Constant ints, so they work with the uint fields and with IsSetProperty(int).
+	/// </summary>
+	public static class Flags
+	{
+		// mFlags: the two modifiers that spawn on runes (bits 1 and 2, see CanMatch)
+		public const int DieAdjacent = 1 << 0;
+
+		public const int NoMatch = 1 << 1;
+
+		public const int COLUMN_DESTROYER = (int)global::RuneModifiers.RUNEMODIF_CLEAR_COLUMN;
+
+		public const int ROW_DESTROYER = (int)global::RuneModifiers.RUNEMODIF_CLEAR_ROW;    // also RuneProps.DestroyedByRowCol
+
+		public const int BOMB = (int)global::RuneModifiers.RUNEMODIF_BOMB;
+
+		// No level gives these bits, so no rune is a troll.
+		public const int TROLL = 1 << 5;
+
+		public const int TROLL_KING = 1 << 6;
+
+		// mProps
+		public const int BOMB_DESTROYER = RuneProps.DestroyedByBomb;
+
+		public const int COLOR_DESTROYER = RuneProps.DestroyedByColDestroyer;
+
+		public const int DISAPPEARING = RuneProps.MarkedForDestruction;
+
+		// Every removed rune breaks the obstructions next to it.
+		public const int BREAK_ADJ = RuneProps.MarkedForDestruction;
+	}
+
+	/// <summary>
+	/// Bits of mProps.
+	/// </summary>
+	public static class RuneFlags
+	{
+		// Holy water that fell out of the bottom and goes to a lock.
+		public const int IS_INLOCK_QUEUE = RuneProps.FellOutOfBottom;
+	}
+
+	/// <summary>
+	/// Bits of mFlags, the modifiers of global::RuneModifiers under the tutorial's names.
+	/// </summary>
+	public static class RuneModifiers
+	{
+		public const uint RUNE_MODIFIER_TYPE_VERTICAL_FOUR = global::RuneModifiers.RUNEMODIF_VERT_MATCHER;
+
+		public const uint RUNE_MODIFIER_TYPE_HORIZONTAL_FOUR = global::RuneModifiers.RUNEMODIF_HORIZ_MATCHER;
+
+		public const uint RUNE_MODIFIER_TYPE_COLUMN = global::RuneModifiers.RUNEMODIF_CLEAR_COLUMN;
+
+		public const uint RUNE_MODIFIER_TYPE_ROW = global::RuneModifiers.RUNEMODIF_CLEAR_ROW;
+
+		public const uint RUNE_MODIFIER_TYPE_BOMB = global::RuneModifiers.RUNEMODIF_BOMB;
 	}
 
 	public struct FxDisplay

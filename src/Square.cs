@@ -3,20 +3,6 @@ using TMPro;
 using System;
 
 
-public struct SquareInfo
-{
-    public Square mSquare;
-    public int mIndex;
-    /// <summary>
-    /// Index -1 with a null square means no square, which is what the defaults build.
-    /// </summary>
-    public SquareInfo(Square pSq = null, int pIndex = -1)
-    {
-        mSquare = pSq;
-        mIndex = pIndex;
-    }
-}
-
 // This is what a square is at a high level. This will happily coexist with 
 // square data in square info struct.
 public enum SquareType
@@ -71,7 +57,15 @@ public enum SquareType
     ACHILLES_HEEL_LEFT,
     ACHILLES_HEEL_RIGHT,
 
-    SCENE_OBJ
+    SCENE_OBJ,
+
+    DISABLED,           // Holds no rune, runes fall through it
+    INVINCIBLE,         // Never flipped, a hit only throws sparks
+    DRIPPING,           // Holds runes
+    TRANSFORMING,
+    CHAIN_THROWER,
+
+    NONE                // No square
 };
 
 // This is the state of a square at a particular event in time. Helps keep track
@@ -79,6 +73,7 @@ public enum SquareType
 public enum SquareState
 {
     SQUARE_EMPTY,          // A rune can be placed on this square at start
+    SQUARE_UNASSIGNED = SQUARE_EMPTY, // No rune assigned to the square: the same state as empty
 
     SQUARE_INCOMING,       // A rune is animating onto this square
     SQUARE_OUTGOING,       // A rune is animating off this square
@@ -94,6 +89,18 @@ public enum SquareState
 /// </summary>
 public class Square : MonoBehaviour
 {
+    /// <summary>
+    /// Level bits of mFlags, the same bits the editor writes (B, D, H) and
+    /// SquareProperties documents. Constant ints, so they pass to IsFlagSet(int) and cast to uint.
+    /// </summary>
+    public static class SquareFlag
+    {
+        public const int Rune_Disable = SquareProperties.SQUARE_BOTTOM;     // B: holy water falls out here
+        public const int Incoming     = SquareProperties.SQUARE_DROP;       // D: runes spawn here
+        public const int Lock         = SquareProperties.SQUARE_DROP_HOLY;  // H: holy water spawns here
+        public const int Refill       = (1 << 3);                           // Ends a refill run down a column
+    }
+
     /// <summary>
     /// Extra numbers per square; UpdateSpecial uses mLockRuneCount as the firing period of special
     /// squares.
@@ -329,7 +336,7 @@ public class Square : MonoBehaviour
     /// Null sprites hide their layer. Any old particle system is faded out and destroyed, then the
     /// new prefab, if given, is added as a child.
     /// </summary>
-    public void SetSprites(Sprite pBase, Sprite pMiddle, Sprite pCover, GameObject pObjPsys, Sprite[] pExtras)
+    public void SetSprites(Sprite pBase, Sprite pMiddle, Sprite pCover, GameObject pObjPsys, Sprite[] pExtras = null)
     {
         // extras will be set no matter what.
         if (pExtras != null)
@@ -719,16 +726,16 @@ public class Square : MonoBehaviour
 
         switch (pDir)
         {
-            case (int)MyDirection.Up:
+            case GenDefs.DIR_UP:
                 destevCenPos.y = dist;
                 break;
-            case (int)MyDirection.Right:
+            case GenDefs.DIR_RIGHT:
                 destevCenPos.x = dist;
                 break;
-            case (int)MyDirection.Left:
+            case GenDefs.DIR_LEFT:
                 destevCenPos.x = -dist;
                 break;
-            case (int)MyDirection.Down:
+            case GenDefs.DIR_DOWN:
                 destevCenPos.y = -dist;
                 break;
             default:

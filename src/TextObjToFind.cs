@@ -29,7 +29,7 @@ public class TextObjToFind : MonoBehaviour
     int mState;
     float mStateTimer;
 
-    public void Fade(bool pFadeIn, float pTimer, float pDelay)
+    public void Fade(bool pFadeIn, float pTimer, float pDelay = 0f)
     {
         if (pFadeIn == true)
         {

@@ -321,9 +321,9 @@ public class VisualEffectsManagerAk : MonoBehaviour
             {
                 // The sweep is split into two SpawnRowArrow events, one per direction. A match
                 // count of -1 is passed, which the SpawnRowArrow handler stores as the effect id.
-                object[] tArray1 = { -1, data.mPosTarget, (int)PeffectRowColDestroyer.Direction.UP };
+                object[] tArray1 = { -1, data.mPosTarget, (int)PeffectRowColDestroyer.Direction.Up };
                 GameEventManagerIc.EnqueueEvent("SpawnRowArrow", tArray1);
-                object[] tArray2 = { -1, data.mPosTarget, (int)PeffectRowColDestroyer.Direction.DOWN };
+                object[] tArray2 = { -1, data.mPosTarget, (int)PeffectRowColDestroyer.Direction.Down };
                 GameEventManagerIc.EnqueueEvent("SpawnRowArrow", tArray2);
                 if ( ScreenShakeCamIc.GetShakeTimeLeftS() <= 0f )
                 {
@@ -332,9 +332,9 @@ public class VisualEffectsManagerAk : MonoBehaviour
             }
             else if ((data.mFlags & (uint)RuneStates.RUNE_STATES.RUNE_ROWDESTROY) == (uint)RuneStates.RUNE_STATES.RUNE_ROWDESTROY )
             {
-                object[] tArray1 = { -1, data.mPosTarget, (int)PeffectRowColDestroyer.Direction.LEFT };
+                object[] tArray1 = { -1, data.mPosTarget, (int)PeffectRowColDestroyer.Direction.Left };
                 GameEventManagerIc.EnqueueEvent("SpawnRowArrow", tArray1);
-                object[] tArray2 = { -1, data.mPosTarget, (int)PeffectRowColDestroyer.Direction.RIGHT };
+                object[] tArray2 = { -1, data.mPosTarget, (int)PeffectRowColDestroyer.Direction.Right };
                 GameEventManagerIc.EnqueueEvent("SpawnRowArrow", tArray2);
                 if ( ScreenShakeCamIc.GetShakeTimeLeftS() <= 0f )
                 {
@@ -575,23 +575,23 @@ public class VisualEffectsManagerAk : MonoBehaviour
             Vector3 tOffsetPos = Vector3.zero;
             switch ( tDir )
             {
-                case (int)PeffectRowColDestroyer.Direction.UP:
+                case (int)PeffectRowColDestroyer.Direction.Up:
                 {
                     tEndPos = tPos + new Vector3(0f,768f);
                     tOffsetPos = new Vector3(0f,56f,0f);
                 }break;
-                case (int)PeffectRowColDestroyer.Direction.DOWN:
+                case (int)PeffectRowColDestroyer.Direction.Down:
                 {
                     tEndPos = tPos + new Vector3(0f,-768f);
                     tOffsetPos = new Vector3(0f,-56f,0f);
                 }break;
-                case (int)PeffectRowColDestroyer.Direction.LEFT:
+                case (int)PeffectRowColDestroyer.Direction.Left:
                 {
                     tAnimTime = 3.2f;
                     tEndPos = tPos + new Vector3(-1366f,0f);
                     tOffsetPos = new Vector3(-56f,0f,0f);
                 }break;
-                case (int)PeffectRowColDestroyer.Direction.RIGHT:
+                case (int)PeffectRowColDestroyer.Direction.Right:
                 {
                     tAnimTime = 3.2f;
                     tEndPos = tPos + new Vector3(1366f,0f);
@@ -641,18 +641,18 @@ public class VisualEffectsManagerAk : MonoBehaviour
             Vector3 tOffPos = Vector3.zero;
             // The sparks are shifted 32 units toward the match direction. Any other value leaves
             // them at the given position.
-            switch ( (Board.eMatchDirection)tDir )
+            switch ( tDir )
             {
-                case Board.eMatchDirection.Down:
+                case GenDefs.DIR_DOWN:
                     tOffPos.y = -tDist;
                     break;
-                case Board.eMatchDirection.Left:
+                case GenDefs.DIR_LEFT:
                     tOffPos.x = -tDist;
                     break;
-                case Board.eMatchDirection.Right:
+                case GenDefs.DIR_RIGHT:
                     tOffPos.x = tDist;
                     break;
-                case Board.eMatchDirection.Up:
+                case GenDefs.DIR_UP:
                     tOffPos.y = tDist;
                     break;
             }
@@ -815,7 +815,7 @@ public class VisualEffectsManagerAk : MonoBehaviour
         Vector3 tPos = Vector3.zero;
         // Only tutorial and match-3 puzzle games have a board centre. Other game types get the
         // zero vector. The centre is fetched once and cached for the life of this object.
-        if ( (int)GameManagerIc.GetGameType() == (int)eGameType.TUTORIAL || GameManagerIc.GetGameType() == GameTypes.MATCH3_PUZZLE )
+        if ( (int)GameManagerIc.GetGameType() == (int)GameTypes.TUTORIAL || GameManagerIc.GetGameType() == GameTypes.MATCH3_PUZZLE )
         {
             if ( !mGotBoardCentre )
             {

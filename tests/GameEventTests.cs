@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game's event bus (GameEventManagerIc), run in the stand-in engine's frame loop.</summary>
+[Collection("Engine")]
+public class GameEventTests
+{
+    static void FreshEventBus()
+    {
+        Engine.Reset();
+        new GameObject("GameEventManager").AddComponent<GameEventManagerIc>();
+    }
+
+    [Fact]
+    public void EventQueuedWhileDispatchingRunsOnTheNextFrame()
+    {
+        FreshEventBus();
+        List<string> lSeen = new List<string>();
+        GameEventManagerIc.AddHandler("A", e => { lSeen.Add("A" + Time.frameCount); GameEventManagerIc.EnqueueEvent("B", null); });
+        GameEventManagerIc.AddHandler("B", e => lSeen.Add("B" + Time.frameCount));
+        GameEventManagerIc.EnqueueEvent("A", null);
+        Engine.Step();
+        Assert.Equal(new[] { "A1" }, lSeen);
+        Engine.Step();
+        Assert.Equal(new[] { "A1", "B2" }, lSeen);
+    }
+
+    [Fact]
+    public void SeveralArgumentsReachTheHandlerAsOneArrayInCallOrder()
+    {
+        FreshEventBus();
+        object[] lData = null;
+        GameEventManagerIc.AddHandler("VillageBuildingMouseEnter", e => lData = (object[])e.mEventData);
+        GameEventManagerIc.EnqueueEvent("VillageBuildingMouseEnter", 3, "Forge");
+        Engine.Step();
+        Assert.Equal(new object[] { 3, "Forge" }, lData);
+    }
+
+    [Fact]
+    public void RemovedHandlerNoLongerRuns()
+    {
+        FreshEventBus();
+        int lCalls = 0;
+        GameEventHandler lHandler = e => lCalls++;
+        GameEventManagerIc.AddHandler("X", lHandler);
+        GameEventManagerIc.RemoveHandler("X", lHandler);
+        GameEventManagerIc.EnqueueEvent("X", null);
+        Engine.Step();
+        Assert.Equal(0, lCalls);
+    }
+}
