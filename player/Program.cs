@@ -155,10 +155,11 @@ public sealed class Commands
         Vector3 lStart = ScreenPos(lFrom);
         Vector3 lEnd;
         GameObject lTo = null;
-        if (lParts[1].Contains(",") && Camera.main != null)
+        string[] xy = lParts[1].Split(',');
+        if (xy.Length == 2 && Camera.main != null && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+            && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
         {
-            string[] xy = lParts[1].Split(',');
-            lEnd = Camera.main.WorldToScreenPoint(new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f));
+            lEnd = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
         }
         else
         {

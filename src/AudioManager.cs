@@ -351,11 +351,15 @@ public class AudioManager : MonoBehaviour
             }
 
             Src.loop = false;
+            // A pooled source keeps the volume a finished fade-out left it at.
+            Src.volume = 1f;
 
             if (pDelay <= 0.001f)
             {
-                // PlayOneShot leaves clip unset, and a source playing one-shots still reports
-                // isPlaying, so it is not handed out again meanwhile.
+                // PlayOneShot leaves clip as it was, so clip is set for the play count to see this
+                // source; a source playing one-shots still reports isPlaying, so it is not handed
+                // out again meanwhile.
+                Src.clip = Data.mAudioClip;
                 Src.PlayOneShot(Data.mAudioClip);
             }
             else

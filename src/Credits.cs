@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -22,6 +21,7 @@ public class Credits : MonoBehaviour {
     private float aTotalLength;
 
     private RectTransform mCreditsRectTransform;
+    private bool mIsExiting;
 
     // Use this for initialization
     void Start () {
@@ -47,8 +47,7 @@ public class Credits : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// A held mouse button fires every frame, so the exit can start several times before the
-		// scene loads.
+		// A held mouse button fires every frame; the exit starts only once.
 		if(Input.GetMouseButton(0) || Input.GetKeyDown(KeyCode.Escape))
         {
             // Exit the credits scene
@@ -72,6 +71,11 @@ public class Credits : MonoBehaviour {
 
     private void ExitTheCreditsScene()
     {
+        if (mIsExiting)
+        {
+            return;
+        }
+        mIsExiting = true;
         // Fade to black
         FadeToBlackPanel.GetComponent<PanelFadeToBlack>().Fade(true, 0.3f, 0.2f);
         bool _isTowerScroll = false;
@@ -96,6 +100,6 @@ public class Credits : MonoBehaviour {
     System.Collections.IEnumerator SwitchToSceneDelayed(string pSceneToSwitchTo, float pDelay)
     {
         yield return new WaitForSeconds(pDelay);
-        SceneManager.LoadScene(pSceneToSwitchTo);
+        GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", new object[] { pSceneToSwitchTo });
     }
 }

@@ -144,6 +144,7 @@ public class Cutscenes : MonoBehaviour
 			this.LevelInfoDialog.SetActive(true);
 		}
 		this.mCutsceneRunning = false;
+		VillageScreen.AllowShowingRepairPanel(true);
 		AudioManager.Fade("conversation", 2f, true, 0f);
 	}
 	public bool CutsceneRunning()

@@ -131,8 +131,8 @@ public class GameEditorLevelDataHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes under the project's Assets folder using the name from the last successful load, so it
-    /// works only where that folder exists on disk.
+    /// Writes under the project's Assets folder using the current file name (the last loaded or
+    /// typed one), so it works only where that folder exists on disk.
     /// </summary>
     public static void SaveLevelData()
     {
@@ -231,6 +231,11 @@ public class GameEditorLevelDataHandler : MonoBehaviour
                 mLevelData.mLevels0.Add(pData.Clone());
             }
         }
+    }
+
+    public static void ClearLevelData()
+    {
+        mLevelData = new LevelDataList(1);
     }
 
     public static void UpdateLevelsetName(string pName)

@@ -144,6 +144,7 @@ public class GameEditorUIHandler : MonoBehaviour
 
     private void _ResetButtonRunes()
     {
+        mRuneButtonSelectedIx = -1;
         for (int i = 0; i < RuneButtons.Length; ++i)
         {
             RuneButtons[i].SelectionToggle(false);
@@ -218,6 +219,7 @@ public class GameEditorUIHandler : MonoBehaviour
                 float lPct = -1;
                 int lCnt = -1;
                 LevelLoader.GetRuneSpawnInfo(pIx, out lPct, out lCnt);
+                LevelLoader.UpdateRuneSpawnInfo(true, pIx, lPct, lCnt);
                 _SetRuneSpawnData(lPct, lCnt, pIx);
                 RuneButtons[pIx].SelectionToggle(true);
 

@@ -241,7 +241,7 @@ public class GameManagerIc : MonoBehaviour
         }
         catch (Exception e)
         {
-            GenLog.LogError("{0}.LoadSaveGame(): Playstats Error: {1}", e.Message, e.StackTrace);
+            GenLog.LogError("{0}.LoadSaveGame(): Playstats Error: {1}", GetType().FullName, e.Message);
         }
 
         mGameData.mCurrentLevel = lData.mCurLevel;

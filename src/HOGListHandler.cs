@@ -29,11 +29,9 @@ public class HOGListHandler : MonoBehaviour {
 
         // destroy all existing gameObjects
         int childCount = mObjGrid.transform.childCount;
-        // Destroy is deferred until the end of the frame, so child 0 is still the same object
-        // during the loop. This loop does not clear mObjsToFind, and an id already in it makes Add
-        // throw.
+        // This loop does not clear mObjsToFind, and an id already in it makes Add throw.
         for (int i=0; i<childCount; ++i) {
-            Destroy(mObjGrid.transform.GetChild(0).gameObject);
+            Destroy(mObjGrid.transform.GetChild(i).gameObject);
         }
 
         // create new ones

@@ -84,6 +84,11 @@ public class HOGPlayHandler : MonoBehaviour
 
         List<HOGSceneOBJI> lObjScriptsInUse = mHOGHandler.GetObjScriptsInUse();
         mHOGListHandler.LoadHogListText(lObjScriptsInUse);
+        if (GameManagerIc.IsInstantiated())
+        {
+            // One star action per listed object; the stars divide by this count.
+            HOGPlayStatsManager.InitWinStats();
+        }
 
         // Input stays off until the first Update switches the state to Playing.
         HOGInputHandler.ToggleInputHandling(false);

@@ -231,9 +231,9 @@ public class HelpersGame
     /// ---------------------------------------------------------------------
     public static bool CanSwap(Square pSquare)
     {
-        // mType == 0 is the enum's zero value. Of the rune-holding types, only this value and the
-        // covered and invisible types allow swapping; sticky and dripping squares do not.
-        if (pSquare.mType == 0 || pSquare.mType == SquareType.COVERED 
+        // Of the rune-holding types, only the cleared, covered and invisible types allow swapping;
+        // sticky and dripping squares do not.
+        if (pSquare.mType == SquareType.CLEARED || pSquare.mType == SquareType.COVERED 
             || pSquare.mType == SquareType.COVERED_TWICE || pSquare.mType == SquareType.INVISIBLE)
         {
             if (pSquare.mState == SquareState.SQUARE_OCCUPIED)

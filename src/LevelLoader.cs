@@ -134,12 +134,14 @@ public class LevelLoader : MonoBehaviour
   void UpdateCurFileName(string pStr)
   {
     mCurFileName = pStr;
+    GameEditorLevelDataHandler.mCurFileName = pStr;
     PlayerPrefs.SetString("LevelEditorLastFileName", mCurFileName);
   }
 
   public void OnClickCreateNewData()
   {
     DialogSpawner.SpawnDialogInfo("Old level data cleared. Created New Data!", "Cool");
+    GameEditorLevelDataHandler.ClearLevelData();
 
     UpdateCurFileName(string.Empty);
     CurrentDataFileText.text = "NO FILENAME";
@@ -431,6 +433,7 @@ public class LevelLoader : MonoBehaviour
   {
     if (mCurLevelData != null)
     {
+      FetchDataFromEditorUI();
       mLevelToBeCopied = mCurLevelData.Clone();
     }
     else

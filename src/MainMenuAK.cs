@@ -241,6 +241,8 @@ public class MainMenuAK : MonoBehaviour {
         }
         else if (pButtonID == (int)UIIDs.Achievements) {
 
+            // The panel shows the trophies of the game manager's copy of the current save.
+            GameManagerIc.LoadSaveGame();
             mUIElements[(int)UIIDs.PanelAchievements].GetComponent<PanelAchievements>().Fade(true, 0.3f, 0.2f);
             StartCoroutine(ToggleParticleSystem(false, mUIElements[(int)UIIDs.Psys2]));
         }
@@ -330,7 +332,7 @@ public class MainMenuAK : MonoBehaviour {
     private IEnumerator EnqueueSceneSwitchDelayed(string pSceneToSwitchTo, float pDelay) {
         
         yield return new WaitForSeconds(pDelay);
-        GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", pSceneToSwitchTo);
+        GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", new object[] { pSceneToSwitchTo });
     }
 
     private IEnumerator ExitDelayed(float pDelay) {

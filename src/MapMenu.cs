@@ -211,7 +211,7 @@ public class MapMenu : MonoBehaviour {
         }
         else
         {
-            GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", pSceneToSwitchTo);
+            GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", new object[] { pSceneToSwitchTo });
         }
         
     }

@@ -46,6 +46,7 @@ public class MiniGameHelp : MonoBehaviour {
 		// Pausing here is what stops input in the mini-game. SetSelectedCards refuses cards while
 		// the game is paused, and CloseHelp lifts the pause.
 		GameManagerIc.GamePause (true);
+		MiniGameManager.Pause (true);
 	}
 
 	void ShowJigsawGameHelp() {
@@ -55,6 +56,7 @@ public class MiniGameHelp : MonoBehaviour {
 		LeanTween.textAlpha(mJigsawGameTitle.rectTransform, 1f, 1f).setDelay(2.8f);
 		LeanTween.move(mJigsawGameTitle.rectTransform, Vector3.zero, 1f).setEaseOutBack().setDelay(3.3f);
 		GameManagerIc.GamePause (true);
+		MiniGameManager.Pause (true);
  	}
 
 	void ShowSliderGameHelp() {
@@ -64,6 +66,7 @@ public class MiniGameHelp : MonoBehaviour {
 		LeanTween.textAlpha(mSliderGameTitle.rectTransform, 1f, 1f).setDelay(2.8f);
 		LeanTween.move(mSliderGameTitle.rectTransform, Vector3.zero, 1f).setEaseOutBack().setDelay(3.3f);
 		GameManagerIc.GamePause (true);
+		MiniGameManager.Pause (true);
 	}
 
 	IEnumerator SetGType(string pType) {
@@ -74,13 +77,10 @@ public class MiniGameHelp : MonoBehaviour {
 			yield break;
 		}
 
-		// The background fades in before the per-game check, so a game whose help was already seen
-		// still shows the background, and nothing here fades it out again.
-		Fade (true, mHelpBg, 0.3f, 0.1f, true);
-
 		if (pType == "Memory") {
 			if(aPlayStats.mPlrSaveData.mMemoryHelpCheck)
 				yield break;
+			Fade (true, mHelpBg, 0.3f, 0.1f, true);
 			ShowMemoryGameHelp ();
 			// This delay holds off the looping demo in Update until the dialog has mostly faded
 			// in.
@@ -89,12 +89,14 @@ public class MiniGameHelp : MonoBehaviour {
 		} else if (pType == "Jigsaw") {
 			if(aPlayStats.mPlrSaveData.mJigsawHelpCheck)
 				yield break;
+			Fade (true, mHelpBg, 0.3f, 0.1f, true);
 			ShowJigsawGameHelp ();
 			yield return new WaitForSeconds (1.2f);
 			mJigsaw = true;
 		} else if (pType == "Slider") {
 			if(aPlayStats.mPlrSaveData.mSliderHelpCheck)
 				yield break;
+			Fade (true, mHelpBg, 0.3f, 0.1f, true);
 			ShowSliderGameHelp ();
 			yield return new WaitForSeconds (1.2f);
 			mSlider = true;
@@ -180,6 +182,7 @@ public class MiniGameHelp : MonoBehaviour {
 	public void CloseHelp() {
 		AudioManager.PlaySfx("ui_button_click_big");
 		GameManagerIc.GamePause (false);
+		MiniGameManager.Pause (false);
 
 		PlayStatsIc aPlayStats = GameManagerIc.GetPlayStats ();
 		// Only the first set flag is saved, in this order.

@@ -424,7 +424,7 @@ public class MiniGameManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(pDelay);
 		
-		GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", pSceneToSwitchTo);
+		GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", new object[] { pSceneToSwitchTo });
 	}
 	
 	void GameLost()
@@ -452,7 +452,7 @@ public class MiniGameManager : MonoBehaviour
 			PlayerPrefs.DeleteKey("EditorPlayFile");
 			PlayerPrefs.Save();
 			
-			GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", "GameEditor");
+			GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", new object[] { "GameEditor" });
 		}
 		else
 		{

@@ -261,9 +261,8 @@ public class MiniGamePlaystatsManager : MonoBehaviour
 
         if (lvlStats.mScore < playStats.mScore) { lvlStats.mScore = playStats.mScore; }
 
-        // A stored time of 0.1 or less counts as unset. A longer play replaces the stored time, so
-        // this keeps the longest time, not the shortest.
-        if ((lvlStats.mBestPlayTime <= 0.1f) || (lvlStats.mBestPlayTime < playStats.mPlayTimer)) { lvlStats.mBestPlayTime = playStats.mPlayTimer; }
+        // A stored time of 0.1 or less counts as unset. A shorter play replaces the stored time.
+        if ((lvlStats.mBestPlayTime <= 0.1f) || (lvlStats.mBestPlayTime > playStats.mPlayTimer)) { lvlStats.mBestPlayTime = playStats.mPlayTimer; }
         lvlStats.mTotalPlayTime = lvlStats.mTotalPlayTime + playStats.mPlayTimer;
 
         // PlayerStatsPerLevel is written back after editing because it may be a value type.

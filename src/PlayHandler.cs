@@ -418,10 +418,10 @@ public class PlayHandler : MonoBehaviour
 	public void GameLost ()
 	{
 		UILoseDialog loseDialog = mGameLostDialog.GetComponent<UILoseDialog> ();
-		LevelData levelData = GetLevelData ();
-		if (levelData.mLoseCond == GameLoseCondition.MOVE_LIMIT) {
+		GameLoseCondition loseCond = GameManagerIc.GetLoseCondition ();
+		if (loseCond == GameLoseCondition.MOVE_LIMIT) {
 			loseDialog.Setup ("UI_OutOfMoves");
-		} else if (levelData.mLoseCond == GameLoseCondition.TIMED) {
+		} else if (loseCond == GameLoseCondition.TIMED) {
 			loseDialog.Setup ("UI_OutOfTime");
 		}
 		loseDialog.Fade (true, 0.5f, 0.0f);
@@ -432,7 +432,7 @@ public class PlayHandler : MonoBehaviour
 		if (PlayerPrefs.HasKey ("EditorPlayFile")) {
 			PlayerPrefs.DeleteKey ("EditorPlayFile");
 			PlayerPrefs.Save ();
-			GameEventManagerIc.EnqueueEvent ("EnqueueSceneSwitch", "GameEditor");
+			GameEventManagerIc.EnqueueEvent ("EnqueueSceneSwitch", new object[] { "GameEditor" });
 		}
 	}
 }

@@ -311,13 +311,17 @@ public class SliderBoardManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only a final move ends the round; other calls from drag handling do nothing.
+    /// A move made by a drag counts ("SliderMoved"); only a final move ends the round.
     /// </summary>
     public static void MoveMade(bool pFinal=false)
     {
         if (pFinal)
         {
             mInstance.Won();
+        }
+        else
+        {
+            GameEventManagerIc.EnqueueEvent("SliderMoved", string.Empty);
         }
     }
 

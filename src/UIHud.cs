@@ -211,7 +211,7 @@ public class UIHud : MonoBehaviour
 	IEnumerator EnqueueSceneSwitchDelayed(string pSceneToSwitchTo, float pDelay)
 	{
 		yield return new WaitForSeconds(pDelay);
-		GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", pSceneToSwitchTo);
+		GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", new object[] { pSceneToSwitchTo });
 	}
 
 

@@ -527,6 +527,9 @@ public class UIWinDialog : MonoBehaviour, Fadeable
 
       mStateChangeTimer -= Time.deltaTime;
 
+      // Before the timer is reloaded, so the frame the count ends shows the exact score.
+      UpdateScore(Time.deltaTime);
+
       if (mStateChangeTimer <= 0)
 
       {
@@ -542,9 +545,6 @@ public class UIWinDialog : MonoBehaviour, Fadeable
         mNextState = State.GoldAnim;
 
       }
-
-
-      UpdateScore(Time.deltaTime);
 
     }
 

@@ -55,8 +55,8 @@ public class VillageScreen : MonoBehaviour
     private GameObject[] aCurrentImages;
     private List<TowerRepairManager.TowerRepairData> aTowerRepairData;
     /// <summary>
-    /// Gold, iron, wood and stone, in that order. Start overwrites these with the saved counts, so
-    /// the save list must hold no more than four entries.
+    /// Gold, iron, wood and stone, in that order. Start overwrites these with the first four saved
+    /// counts.
     /// </summary>
     private int[] mPlrResourcesCount = { 10, 20, 15, 25 };
     private float mWaitTime     = 0;
@@ -104,7 +104,8 @@ public class VillageScreen : MonoBehaviour
     private static VillageScreen _mInstance = null;
 
     /// <summary>
-    /// Hover and click both stay inert until AllowShowingRepairPanel(true) is called.
+    /// Hover and click both stay inert until AllowShowingRepairPanel(true) is called: at Start when
+    /// no story plays, otherwise when the story ends.
     /// </summary>
     private bool mAllowDisplayRepairPanel = false;
 
@@ -141,7 +142,7 @@ public class VillageScreen : MonoBehaviour
 
         // Load player resources
         PlayStatsIc playerStats = GameManagerIc.GetPlayStats();
-        for (int i = 0; i < playerStats.mPlrSaveData.mResources.Count; ++i)
+        for (int i = 0; i < mPlrResourcesCount.Length; ++i)
         {
             mPlrResourcesCount[i] = playerStats.mPlrSaveData.mResources[i];
         }
@@ -185,6 +186,8 @@ public class VillageScreen : MonoBehaviour
                 0.3f,               // Fade Timer
                 (fadeTimer + 0.1f)  // Fade Delay
             );
+            // No story to play, so the buildings can be repaired at once.
+            AllowShowingRepairPanel(true);
         }
         
         // Show the village screen normally if
@@ -355,14 +358,14 @@ public class VillageScreen : MonoBehaviour
     {
         // The repair level is bumped at the matching entry's list position. Costs are deducted
         // from the save and mirrored into mPlrResourcesCount so the next panel sees the new
-        // totals. pResourcesCount needs one entry per saved resource.
+        // totals. Only the resources in pResourcesCount are spent.
         PlayStatsIc playerStats = GameManagerIc.GetPlayStats();
         for (int towerIx = 0; towerIx < aTowerRepairData.Count; ++towerIx)
         {
             if (aTowerRepairData[towerIx].mBuildingID == pBuildingID)
             {
                 playerStats.mPlrSaveData.mBuildingsRepairLevel[towerIx]++;
-                for (int i = 0; i < playerStats.mPlrSaveData.mResources.Count; ++i)
+                for (int i = 0; i < pResourcesCount.Length; ++i)
                 {
                     // Affordability was already decided by LoadRepairData before this listener was
                     // attached, so this step only deducts.

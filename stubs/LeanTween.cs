@@ -404,36 +404,45 @@ public static class LeanTween
                 lTween.mDone = true;
                 continue;
             }
-            float lStep = lDeltaTime;
-            if (lTween.mDelay > 0f)
+            try
             {
-                lTween.mDelay -= lStep;
+                float lStep = lDeltaTime;
                 if (lTween.mDelay > 0f)
                 {
-                    continue;
+                    lTween.mDelay -= lStep;
+                    if (lTween.mDelay > 0f)
+                    {
+                        continue;
+                    }
+                    lStep = -lTween.mDelay;
+                    lTween.mDelay = 0f;
                 }
-                lStep = -lTween.mDelay;
-                lTween.mDelay = 0f;
-            }
-            if (!lTween.mStarted)
-            {
-                lTween.mStarted = true;
-                lTween.CaptureFrom();
-                if (lTween.mOnStart != null)
+                if (!lTween.mStarted)
                 {
-                    lTween.mOnStart();
+                    lTween.mStarted = true;
+                    lTween.CaptureFrom();
+                    if (lTween.mOnStart != null)
+                    {
+                        lTween.mOnStart();
+                    }
+                }
+                lTween.mPassed += lStep;
+                float lRatio = lTween.mTime <= 0f ? 1f : Math.Min(1f, lTween.mPassed / lTween.mTime);
+                lTween.Apply(LTDescr.Ease(lTween.mEase, lRatio));
+                if (lRatio >= 1f && !lTween.mDone)
+                {
+                    lTween.mDone = true;
+                    if (lTween.mOnComplete != null)
+                    {
+                        lTween.mOnComplete();
+                    }
                 }
             }
-            lTween.mPassed += lStep;
-            float lRatio = lTween.mTime <= 0f ? 1f : Math.Min(1f, lTween.mPassed / lTween.mTime);
-            lTween.Apply(LTDescr.Ease(lTween.mEase, lRatio));
-            if (lRatio >= 1f && !lTween.mDone)
+            catch (Exception e)
             {
+                // As in Unity, an exception in a tween's callback is logged and the game goes on; the tween ends.
                 lTween.mDone = true;
-                if (lTween.mOnComplete != null)
-                {
-                    lTween.mOnComplete();
-                }
+                UnityEngine.Engine.ReportException(e);
             }
         }
         mTweens.RemoveAll(pTween => pTween.mDone);

@@ -22,9 +22,11 @@ public sealed class PlayerRun
     {
         get
         {
-            string lDir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(lDir, "Game.slnx"))) { lDir = Path.GetDirectoryName(lDir); }
-            return lDir;
+            foreach (System.Reflection.AssemblyMetadataAttribute a in typeof(PlayerRun).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false))
+            {
+                if (a.Key == "RepoRoot" && File.Exists(Path.Combine(a.Value, "Game.slnx"))) { return a.Value; }
+            }
+            throw new DirectoryNotFoundException("the repo root (Game.slnx) is not above the tests or the working directory");
         }
     }
 

@@ -53,6 +53,7 @@ public static partial class Scenes
         lLog.DisplayLevel = GenLog.LogType.Warning;
         Build.Go("LocalizationSettings").AddComponent<LocalizationSettings>();
         Build.Go("DialogSpawner").AddComponent<DialogSpawner>();
+        Build.Go("TutorialScript").AddComponent<TutorialScript>();
         Audio();
         Achievements();
     }
@@ -102,7 +103,7 @@ public static partial class Scenes
         "sfx_square_flipped_destroyer", "sfx_star_appears", "sfx_stone_unchained", "sfx_swap_failed", "sfx_trident_charged",
         "sfx_trident_destroys_stone", "sfx_village_earthquake", "sfx_whoosh_small", "ui_button_click_big",
         "ui_button_click_small", "ui_check_box_click", "ui_dialog_advance", "ui_sfx_vol_test", "voice_game_over",
-        "voice_level_complete",
+        "voice_level_complete", "voice_cutscene_01", "voice_outcome_01", "voice_outcome_02",
     };
 
     /// <summary>PlrAchievementsManager with the 14 achievements' ids, name and description terms, icons and popup prefab.</summary>

@@ -155,9 +155,8 @@ namespace UnityEngine
                 }
                 else
                 {
-                    // A clip that ran to its end stays at its length.
-                    mTime = clip.length;
-                    mPlaying = false;
+                    // A clip that ran to its end stops and rewinds, as Stop does.
+                    Stop();
                 }
             }
         }

@@ -123,15 +123,26 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb && !mb.mDestroyed && mb.mEnabled && mb.mAwoken)
                 {
-                    MethodInfo m = (MethodInfo)typeof(Messages).GetField(pName).GetValue(MessagesOf(mb.GetType()));
-                    Call(mb, m, pArgs);
+                    Call(mb, MessageNamed(mb.GetType(), pName), pArgs);
                 }
             }
         }
 
+        static readonly Dictionary<(Type, string), MethodInfo> sNamed = new Dictionary<(Type, string), MethodInfo>();
+
+        static MethodInfo MessageNamed(Type pType, string pName)
+        {
+            if (!sNamed.TryGetValue((pType, pName), out MethodInfo m))
+            {
+                m = (MethodInfo)typeof(Messages).GetField(pName).GetValue(MessagesOf(pType));
+                sNamed[(pType, pName)] = m;
+            }
+            return m;
+        }
+
         internal static bool HasMessage(Component pComp, string pName)
         {
-            return pComp is MonoBehaviour && typeof(Messages).GetField(pName).GetValue(MessagesOf(pComp.GetType())) != null;
+            return pComp is MonoBehaviour && MessageNamed(pComp.GetType(), pName) != null;
         }
 
         static void Awaken(Behaviour pB)
