@@ -14,7 +14,8 @@
 //   choose NAME INDEX       set the named Dropdown's value
 //   focus on|off            the application gains or loses focus
 //   show                    print the active scene and the active objects that draw or play something
-// NAME is an object's name, or a path from an ancestor: "Parent/Child". Lines starting with # are comments.
+// NAME is an object's name, or a path from an ancestor: "Parent/Child"; "NAME#N" is the Nth (from 0) of several with
+// that name. Lines starting with # are comments.
 using System;
 using System.Globalization;
 using System.IO;
@@ -92,10 +93,15 @@ public sealed class Commands
         Frames(Math.Max(1, (int)Math.Round(pSeconds / Time.captureDeltaTime)));
     }
 
-    /// <summary>The first active object with that name (or path "A/B"), the most recently made on a tie.</summary>
+    /// <summary>The active object with that name (or path "A/B"): the most recently made one, or with "#N" the Nth (from 0) in the order they were made.</summary>
     public static GameObject Find(string pName)
     {
+        int lIndex = -1;
+        int lHash = pName.LastIndexOf('#');
+        if (lHash > 0 && int.TryParse(pName.Substring(lHash + 1), out lIndex)) { pName = pName.Substring(0, lHash); }
+        else { lIndex = -1; }
         GameObject lFound = null;
+        int lSeen = 0;
         string[] lPath = pName.Split('/');
         foreach (GameObject go in Engine.AllObjects())
         {
@@ -108,7 +114,8 @@ public sealed class Commands
                 if (lUp == null) { lMatch = false; break; }
                 lUp = lUp.parent;
             }
-            if (lMatch) { lFound = go; }
+            if (lMatch && (lIndex < 0 || lSeen++ == lIndex)) { lFound = go; }
+            if (lFound != null && lIndex >= 0) { break; }
         }
         if (lFound == null) { throw new ArgumentException("no active object named " + pName); }
         return lFound;

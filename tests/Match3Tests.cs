@@ -231,11 +231,13 @@ public class Match3Tests
         using Session s = new Session(5, pLossCondition);
         string lShow = s.Send("show");
         Assert.StartsWith(pLossCondition == 0 ? "3" : "00: 3", s.Text(lShow, "TextMovesLeftNo"));
-        for (int i = 0; i < 3 && pLossCondition == 0; i++)
+        // Each matching swap counts down the moves left, until the HUD stops with the round lost.
+        for (string lLeft = "3", lWas = null; pLossCondition == 0 && lLeft != lWas && lLeft != "0"; )
         {
             var (lRunes, _) = s.Board();
             var lSwap = Swaps(lRunes).First(w => w.Cells.Count > 0);
-            s.Swap(lSwap.A, lSwap.B, 0.5f);
+            lWas = lLeft;
+            lLeft = s.Text(s.Swap(lSwap.A, lSwap.B, 0.5f), "TextMovesLeftNo");
         }
         lShow = s.WaitFor("LoseTitle");
         Assert.Equal(pTitle, Regex.Match(lShow, @"LoseTitle \([^)]*\): text ""([^""]*)""").Groups[1].Value);

@@ -75,9 +75,9 @@ public class VillageTests
     [Fact]
     public void VillageButtonsOpenTheAchievementsAndTheLevelInfoAndStartTheLevel()
     {
-        PlayerRun lRun = Seeded(0, 1).Run("Village", "wait 2", "click Achievements", "wait 1", "show", "click CloseAchievements",
+        PlayerRun lRun = Seeded(0, 1).Run("Village", "wait 2", "click Achievements", "wait 1", "show", "click AchievementsClose",
             "wait 1", "click Play", "wait 1", "show", "click Start", "wait 2");
-        Assert.Contains("Achievement13 (1410, 490): image AchievementLocked_13; button (not interactable)", lRun.Output);
+        Assert.Contains(": image AchievementLocked_GrandmasterMatcher; button (not interactable)", lRun.Output);
         Assert.Contains("LevelHeading (960, 740): text \"Level 1\"", lRun.Output);
         Assert.Equal("Game", lRun.LastScene);
     }

@@ -89,7 +89,6 @@ public static partial class Scenes
                 if (HelpersGame.SquareIsUnFlipped(lType)) { lLoader.mArrays[2].mSprites[t] = Build.Blank("Cover" + lType); }
             }
             lLoader.mArrays[3] = Sprites("Border", 14);
-            lLoader.mArrays[4] = Sprites("Unused", 1);
             lLoader.mArrays[5] = Sprites("SquareShine", 4);
             lLoader.mArrays[6] = Sprites("DropIndicator", 1);
             BoardManager lBoard = lGo.AddComponent<BoardManager>();

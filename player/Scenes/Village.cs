@@ -69,7 +69,7 @@ public static partial class Scenes
         lUi[14] = LevelInfo(lScreenGo.transform, out Transform lInfoDialog);
         lUi[15] = Build.Button("Start", lInfoDialog, () => lScreen.OnButtonPress(15), 0, -200).gameObject;
         lUi[12] = StoryPanel(lScreenGo.transform, lBase, lUi[14]);
-        lUi[6] = AchievementsPanel(lScreenGo.transform);
+        lUi[6] = Prefabs.AchievementsPanel(lScreenGo.transform).gameObject;
         lUi[17] = Particles("ParticleOverlay", lScreenGo.transform).gameObject;
         lUi[5] = Fader(lCanvas, "FadeToBlackPanel").gameObject;
     }
@@ -146,7 +146,7 @@ public static partial class Scenes
         lUi[18] = LevelInfo(lMapGo.transform, out Transform lInfoDialog);
         lUi[19] = Build.Button("StartTimed", lInfoDialog, () => lMap.OnButtonClick(19), -120, -200).gameObject;
         lUi[20] = Build.Button("StartTimeless", lInfoDialog, () => lMap.OnButtonClick(20), 120, -200).gameObject;
-        lUi[17] = AchievementsPanel(lMapGo.transform);
+        lUi[17] = Prefabs.AchievementsPanel(lMapGo.transform).gameObject;
         lUi[3] = Fader(lCanvas, "FadeToBlackPanel").gameObject;
     }
 
@@ -273,51 +273,6 @@ public static partial class Scenes
                     new DlgDataAk { mSpeakerImg = lElder, mSpeakerName = "Elder", mSpeechText = "Go, the runes await.", mAction = "startgameonend" },
                 },
             },
-        };
-        lGo.SetActive(false);
-        return lGo;
-    }
-
-    /// <summary>PanelAchievements (inactive until opened): close, main dialog, the single achievement panel; one button per achievement.</summary>
-    static GameObject AchievementsPanel(Transform pParent)
-    {
-        GameObject lGo = Build.Ui("AchievementsPanel", pParent, 0, 0, 1920, 1080);
-        lGo.AddComponent<CanvasGroup>().alpha = 0f;
-        PanelAchievements lPanel = lGo.AddComponent<PanelAchievements>();
-        GameObject lMain = Build.Ui("AchievementsDialog", lGo.transform, 0, 0, 1200, 800);
-        int lCount = (int)PlrAchievementsManager.AchievementIDs.AchievementCount;
-        lPanel.mAchievements = new GameObject[lCount];
-        lPanel.mAchievementSprites = Build.Blanks("AchievementLocked", lCount);
-        lPanel.mUnlockedAchievementSprites = Build.Blanks("AchievementUnlocked", lCount);
-        for (int i = 0; i < lCount; i++)
-        {
-            lPanel.mAchievements[i] = Build.Button("Achievement" + i, lMain.transform, null, -450 + 150 * (i % 7), 150 - 200 * (i / 7)).gameObject;
-            lPanel.mAchievements[i].GetComponent<Image>().sprite = lPanel.mAchievementSprites[i];
-        }
-        lPanel.mUIObjects = new[] { Build.Button("CloseAchievements", lMain.transform, () => lPanel.OnButtonPressed(0), 550, 350).gameObject, lMain, IndividualAchievement(lGo.transform) };
-        lGo.SetActive(false);
-        return lGo;
-    }
-
-    /// <summary>PanelIndividualAchievements (inactive): close, main dialog, two backgrounds, the image and its glow, title, description.</summary>
-    static GameObject IndividualAchievement(Transform pParent)
-    {
-        GameObject lGo = Build.Ui("IndividualAchievement", pParent, 0, 0, 1920, 1080);
-        lGo.AddComponent<CanvasGroup>();
-        PanelIndividualAchievements lPanel = lGo.AddComponent<PanelIndividualAchievements>();
-        GameObject lMain = Build.Ui("IndividualDialog", lGo.transform, 0, 0, 600, 600);
-        GameObject lStar = Build.Ui("BGStar", lMain.transform, 0, 0, 400, 400);
-        Build.Image(lStar, "BGStar");
-        GameObject lRainbow = Build.Ui("BGRainbow", lMain.transform, 0, 0, 400, 400);
-        Build.Image(lRainbow, "BGRainbow");
-        GameObject lImage = Build.Ui("AchievementImage", lMain.transform, 0, 0, 200, 200);
-        Build.Image(lImage);
-        GameObject lGlow = Build.Ui("AchievementGlow", lMain.transform, 0, 0, 220, 220);
-        Build.Image(lGlow, "Glow");
-        lPanel.mUIObjects = new[]
-        {
-            Build.Button("CloseAchievement", lMain.transform, () => lPanel.OnButtonPressed(0), 280, 280).gameObject, lMain, lStar, lRainbow, lImage, lGlow,
-            Build.Text("AchievementTitle", lMain.transform, "", 0, 220).gameObject, Build.Text("AchievementDesc", lMain.transform, "", 0, -220).gameObject,
         };
         lGo.SetActive(false);
         return lGo;
