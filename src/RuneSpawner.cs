@@ -345,6 +345,7 @@ public class RuneSpawner : MonoBehaviour {
             // Spawning and falling pause while any caller holds ToggleAutoRuneFall(false), and
             // while queued bonus runes are placed. Falling and spawning take turns on alternate
             // frames, so spawners see the board after the falls have settled.
+            if (UnityEngine.Time.frameCount % 100 == 0) { string dbg = "DBGF1 disables " + this.mCounterDisables; foreach (var q in this.mSpSpecialRunes) dbg += " | " + q.mSpawnRuneID + " at " + q.mSpawnOnSquare.mY + "," + q.mSpawnOnSquare.mX + " " + q.mSpawnOnSquare.mSquare.mState + " tc " + q.mTestCount; UnityEngine.Debug.Log(dbg); }
             if (this.mCounterDisables <= 0 && !SpawnQueuedRunes()) {
                 if (this.mUpdateCount % 2 == 0) {
                     AutoRunefall(false);
@@ -1130,16 +1131,15 @@ public class RuneSpawner : MonoBehaviour {
                     lPick = -1;
                 }
                 // Draws a slot from 0 to 99 in the 100-entry percentage table. Empty slots (-1)
-                // fall back to the runes without a percentage. A filled slot is kept only when
-                // pCanSpawnHoly is still true, so from a normal spawner a percentage rune is
-                // replaced by a random rune without a percentage.
+                // fall back to the runes without a percentage. Holy water drawn from the table is
+                // replaced too: only a lock spawner gives it, above.
                 lRand = UnityEngine.Random.Range(0, 100);
                 lPick = this.mRuneToSpawnOnPercentage[lRand];
 
                 if (lPick < 0) {
                     lPick = this.mRunesWithoutPercentage[
                         UnityEngine.Random.Range(0, this.mRunesWithoutPercentage.Count)];
-                } else if (!pCanSpawnHoly) {
+                } else if (lPick == 6) {
                     lPick = this.mRunesWithoutPercentage[
                         UnityEngine.Random.Range(0, this.mRunesWithoutPercentage.Count)];
                 }

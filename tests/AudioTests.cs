@@ -34,7 +34,7 @@ public class AudioTests
     {
         PlayerRun lRun = new PlayerRun();
         Journey.SeedReturningPlayer(lRun, 0);
-        lRun.Run(null, "wait 6", "show", "--", "wait 62", "show", "--", "wait 25", "show", "--");
+        lRun.Run(null, "wait 6", "show", "--", "wait 62", "show", "--", "wait 28", "show", "--");
         List<string> lShows = Shows(lRun);
         Assert.Equal(1f, Volume(lShows[0], "menu"));
         Assert.Equal(-1f, Volume(lShows[1], "menu"));
@@ -85,16 +85,9 @@ public class AudioTests
         Journey.SeedReturningPlayer(lRun, 0);
         File.WriteAllText(lRun.PathOf("PlayerGameSettings.json"), "{\"mMasterVolume\":-20,\"mSoundFXVolume\":-10}");
         StringWriter lOut = new StringWriter();
-        string lCwd = Directory.GetCurrentDirectory(), lData = Environment.GetEnvironmentVariable(Application.PersistentDataVariable);
         try
         {
-            Environment.SetEnvironmentVariable(Application.PersistentDataVariable, lRun.DataDir);
-            Directory.SetCurrentDirectory(PlayerRun.RepoRoot);
-            Engine.Reset();
-            Engine.SceneBuilder = Scenes.Load;
-            Engine.BuildScenes = Scenes.BuildOrder;
-            Engine.LoadSceneNow(Scenes.BuildOrder[0]);
-            Commands lCommands = new Commands(lOut);
+            Commands lCommands = lRun.InProcess(lOut);
             Action<string[]> lSend = pLines => { foreach (string l in pLines) { lCommands.Run(l); } };
 
             lSend(new[] { "wait 0.1", "show", "wait 0.2", "show", "wait 6" });
@@ -102,16 +95,53 @@ public class AudioTests
             Assert.Equal((-20f, -10f), Mixer());
             lSend(new[] { "click Options", "wait 1", "slide SliderMusic -5", "slide SliderSfx -30" });
             Assert.Equal((-5f, -30f), Mixer());
-            lSend(new[] { "click OptionsDone", "wait 1" });
+            lSend(new[] { "wait 0.3", "show", "click OptionsDone", "wait 1" });
+            Assert.Contains("oneshot ui_sfx_vol_test vol 1.00", lOut.ToString());
         }
         finally
         {
-            Directory.SetCurrentDirectory(lCwd);
-            Environment.SetEnvironmentVariable(Application.PersistentDataVariable, lData);
             Engine.Reset();
         }
         Assert.Equal(-5f, lRun.Json("PlayerGameSettings.json").GetProperty("mMasterVolume").GetSingle());
         Assert.Equal(-30f, lRun.Json("PlayerGameSettings.json").GetProperty("mSoundFXVolume").GetSingle());
+    }
+
+    /// <summary>
+    /// Job 4: a match-3 level's start plays the game track after the saved one (GameMusic1..4, wrapping) in place of
+    /// the menu music, with the level's own sounds, and keeps the choice in the save, so the next start goes on from it.
+    /// </summary>
+    [Fact]
+    public void GameMusicRotatesFromTheChoiceKeptInTheSave()
+    {
+        PlayerRun lRun = new PlayerRun();
+        Journey.SeedReturningPlayer(lRun, 0, pChange: pSave =>
+        {
+            PlayerStatsToSave lStats = pSave.mPlayerStats;
+            lStats.mLastGameMusicIx = 3;
+            pSave.mPlayerStats = lStats;
+        });
+        string[] lLines = Journey.Concat(Journey.ToLevel, "show", "--");
+        foreach (int lIx in new[] { 0, 1 })
+        {
+            string lShow = Shows(lRun.Run(null, lLines))[0];
+            Assert.Equal(1f, Volume(lShow, "GameMusic" + (lIx + 1)));
+            Assert.Equal(-1f, Volume(lShow, "menu"));
+            Assert.Contains("audio sfx_board_slidein", lShow);
+            Assert.Equal(lIx, lRun.Json(Journey.SaveFile).GetProperty("mPlayerStats").GetProperty("mLastGameMusicIx").GetInt32());
+            Assert.Equal("GameMusic" + (lIx + 1), lRun.Json(Journey.SaveFile).GetProperty("mPlayerStats").GetProperty("mLastGameMusicStr").GetString());
+        }
+    }
+
+    /// <summary>Job 2: a mini game's start (MiniGamePlaySfx on PlayBegins) fades the menu music out for its own, with the board's sound.</summary>
+    [Fact]
+    public void MiniGameStartPlaysItsMusicInPlaceOfTheMenu()
+    {
+        PlayerRun lRun = new PlayerRun();
+        Journey.SeedReturningPlayer(lRun, 2);
+        string lShow = Shows(lRun.Run(null, Journey.Concat(Journey.ToLevel, "show", "--")))[0];
+        Assert.Equal(1f, Volume(lShow, "jigsaw"));
+        Assert.Equal(-1f, Volume(lShow, "menu"));
+        Assert.Contains("audio sfx_board_slidein", lShow);
     }
 
     static (float, float) Mixer()

@@ -268,45 +268,94 @@ public class Match3Tests
         NoErrors(s);
     }
 
-    /// <summary>The longest line of one rune id.</summary>
-    static int Longest(Dictionary<(int, int), int> pRunes, (int, int) pA, (int, int) pB)
+    static Dictionary<(int, int), int> Swapped(Dictionary<(int, int), int> pRunes, (int, int) pA, (int, int) pB)
     {
-        var lAfter = new Dictionary<(int, int), int>(pRunes) { [pA] = pRunes[pB], [pB] = pRunes[pA] };
-        int lMax = 0;
-        foreach (var (lAt, lId) in lAfter)
+        return new Dictionary<(int, int), int>(pRunes) { [pA] = pRunes[pB], [pB] = pRunes[pA] };
+    }
+
+    /// <summary>The runes of the lines of three or more through pAt, pAt counted once (RuneSwapAndMatch's count for a swapped rune).</summary>
+    static int LineCount(Dictionary<(int, int), int> pRunes, (int, int) pAt)
+    {
+        int lCount = 1;
+        foreach (var (dy, dx) in new[] { (0, 1), (1, 0) })
         {
-            foreach (var (dy, dx) in new[] { (0, 1), (1, 0) })
+            int n = 0;
+            foreach (int lSign in new[] { 1, -1 })
             {
-                int n = 1;
-                while (lAfter.TryGetValue((lAt.Item1 + dy * n, lAt.Item2 + dx * n), out int r) && r == lId) { n++; }
-                lMax = Math.Max(lMax, n);
+                for (int k = 1; pRunes.TryGetValue((pAt.Item1 + lSign * dy * k, pAt.Item2 + lSign * dx * k), out int r) && r == pRunes[pAt]; k++) { n++; }
+            }
+            if (n >= 2) { lCount += n; }
+        }
+        return lCount;
+    }
+
+    /// <summary>The special runes a swap of two normal runes makes (RuneSpawner: 4 gives 3, 5-6 give 4, 7 gives 2).</summary>
+    static List<int> Specials(Dictionary<(int, int), int> pRunes, (int, int) pA, (int, int) pB)
+    {
+        var lAfter = Swapped(pRunes, pA, pB);
+        return new[] { pA, pB }.Select(c => LineCount(lAfter, c)).Select(n => n == 4 ? 3 : n == 5 || n == 6 ? 4 : n == 7 ? 2 : 0).Where(id => id > 0).ToList();
+    }
+
+    static string Dump(Dictionary<(int, int), int> r) { var sb = new System.Text.StringBuilder(); for (int y = 2; y < 12; y++) { for (int x = 2; x < 17; x++) sb.Append(r.TryGetValue((y, x), out int v) ? v.ToString().PadLeft(3) : "  ."); sb.AppendLine(); } return sb.ToString(); }
+
+    static IEnumerable<(int, int)> Around((int, int) pAt, int pFrom, int pTo, bool pDiagonals)
+    {
+        for (int dy = pFrom; dy <= pTo; dy++)
+        {
+            for (int dx = pFrom; dx <= pTo; dx++)
+            {
+                if (pDiagonals || dy == 0 || dx == 0) { yield return (pAt.Item1 + dy, pAt.Item2 + dx); }
             }
         }
-        return lMax;
+    }
+
+    /// <summary>Asserts that each of the cells that still had a layer to lose (they hold runes, not yet cleared) has been flipped.</summary>
+    static void Flipped(IEnumerable<(int, int)> pCells, Dictionary<(int, int), string> pBefore, Dictionary<(int, int), string> pAfter, string pWhat)
+    {
+        var lCells = pCells.Where(c => pBefore.TryGetValue(c, out string t) && (t == "INVISIBLE" || t.StartsWith("COVERED"))).ToList();
+        Assert.True(lCells.Count > 0, pWhat + ": nothing to flip " + string.Join(",", pCells.Select(c => c + (pBefore.TryGetValue(c, out string t) ? t : "-"))));
+        Assert.All(lCells, c => Assert.True(pBefore[c] != pAfter[c], $"{pWhat}: {c} still {pAfter[c]}"));
     }
 
     [Fact]
-    public void AMatchOfFourMakesABombWhichBlastsWhenSwapped()
+    public void LinesOfFourToSevenMakeBombBigBombAndColourRunesWhichFlipWhatTheirCodeSays()
     {
-        using Session s = new Session(0);
-        (int, int) lBomb = (-1, -1);
-        Dictionary<(int, int), int> lRunes = null;
-        for (int i = 0; i < 12 && lBomb.Item1 < 0; i++)
+        using Session s = new Session(6);
+        HashSet<int> lMade = new HashSet<int>(), lUsed = new HashSet<int>();
+        for (int i = 0; i < 40 && (lMade.Count < 3 || lUsed.Count < 3); i++)
         {
-            var (lNow, lTypes) = s.Board();
-            lRunes = lNow;
-            lBomb = lRunes.FirstOrDefault(r => r.Value == 3, new KeyValuePair<(int, int), int>((-1, -1), 0)).Key;
-            if (lBomb.Item1 >= 0) { break; }
-            var lSwap = Swaps(lRunes).Where(w => w.Cells.Count > 0 && !w.Cells.Any(c => lTypes[c] == "COVERED"))
-                .OrderByDescending(w => Longest(lRunes, w.A, w.B)).First();
-            s.Swap(lSwap.A, lSwap.B, 1f);
+            var (lRunes, lTypes) = s.Board();
+            int lId = new[] { 2, 3, 4 }.FirstOrDefault(id => !lUsed.Contains(id) && lRunes.ContainsValue(id));
+            if (lId == 0)
+            {
+                // The swap that makes a special rune not made or not tried yet, else the smallest plain match.
+                var lSwap = Swaps(lRunes).Where(w => w.Cells.Count > 0 && lRunes[w.A] > 10 && lRunes[w.B] > 10).Select(w => (w.A, w.B, w.Cells, Ids: Specials(lRunes, w.A, w.B)))
+                    .OrderByDescending(w => w.Ids.Count(id => !lMade.Contains(id) || !lUsed.Contains(id))).ThenBy(w => w.Ids.Count).ThenBy(w => w.Cells.Count).First();
+                s.Swap(lSwap.A, lSwap.B, 1f);
+                var (lAfter, _) = s.Board();
+                // (Unless a chain of matched special runes went off meanwhile.)
+                if (new[] { 2, 3, 4 }.Any(id => lAfter.Values.Count(v => v == id) < lRunes.Values.Count(v => v == id))) { continue; }
+                foreach (int id in lSwap.Ids)
+                {
+                    if (!(lAfter.Values.Count(v => v == id) > lRunes.Values.Count(v => v == id))) { File.WriteAllText("/tmp/f1/dbg.txt", Dump(lRunes) + "\n" + Dump(lAfter)); }
+                    Assert.True(lAfter.Values.Count(v => v == id) > lRunes.Values.Count(v => v == id), $"no rune {id} made by swap {lSwap.A} {lSwap.B}");
+                    lMade.Add(id);
+                }
+                // Ten matches by themselves in a row (within 10 s) also make rune 2.
+                if (lAfter.ContainsValue(2)) { lMade.Add(2); }
+                continue;
+            }
+            // Swapped with a neighbour (one that makes no match, if any), the special rune goes off where it lands.
+            var lAt = lRunes.First(r => r.Value == lId).Key;
+            var lTo = Around(lAt, -1, 1, false).Where(c => lRunes.TryGetValue(c, out int r) && r > 10).OrderBy(c => Matched(Swapped(lRunes, lAt, c)).Count).First();
+            s.Swap(lAt, lTo, 3f);
+            var (_, lTypesAfter) = s.Board();
+            var lHit = lId == 3 ? Around(lTo, -1, 1, true) : lId == 4 ? Around(lTo, -3, 3, false)
+                : lRunes.Where(r => r.Value == lRunes[lTo] && r.Key != lTo).Select(r => r.Key).Append(lAt);
+            Flipped(lHit, lTypes, lTypesAfter, "rune " + lId);
+            lUsed.Add(lId);
         }
-        Assert.True(lBomb.Item1 >= 0, "no bomb made");
-        var lNeighbour = lRunes.Keys.First(k => Math.Abs(k.Item1 - lBomb.Item1) + Math.Abs(k.Item2 - lBomb.Item2) == 1);
-        string lShow = s.Swap(lBomb, lNeighbour, 0.6f);
-        Assert.Matches(@"CircularRune \([^)]*\): particles playing", lShow);
-        var (lAfter, _) = s.Board();
-        Assert.DoesNotContain(3, lAfter.Values);
+        Assert.True(lMade.Count == 3 && lUsed.Count == 3, string.Join(",", lMade) + " / " + string.Join(",", lUsed));
         NoErrors(s);
     }
 }

@@ -143,14 +143,8 @@ public class MiniGameTests
     {
         PlayerRun lRun = new PlayerRun();
         Journey.SeedReturningPlayer(lRun, Memory, 0, 0, HelpSeen);
-        Environment.SetEnvironmentVariable(Application.PersistentDataVariable, lRun.DataDir);
-        Directory.SetCurrentDirectory(PlayerRun.RepoRoot);
-        Engine.Reset();
-        Engine.SceneBuilder = Scenes.Load;
-        Engine.BuildScenes = Scenes.BuildOrder;
         StringWriter lOut = new StringWriter();
-        Commands lCommands = new Commands(lOut);
-        Engine.LoadSceneNow(Scenes.BuildOrder[0]);
+        Commands lCommands = lRun.InProcess(lOut);
         foreach (string l in Journey.Concat(Journey.ToLevel, "wait 4")) { lCommands.Run(l); }
         void Click(FlipCards pCard)
         {

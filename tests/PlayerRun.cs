@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text.Json;
+using UnityEngine;
 
 /// <summary>
 /// Runs the start program as a process from the repo root, at a scene, with input lines, in a persistent-data folder
@@ -54,6 +55,22 @@ public sealed class PlayerRun
             Output = lOut.Result + lErr.Result;
         }
         return this;
+    }
+
+    /// <summary>
+    /// Runs the start program's scenes in this test process instead, with this run's data folder, from the first build
+    /// scene, for what only the engine's state shows (the mixer, the game's managers, one clone among many). Tests that
+    /// use it carry [Collection("Engine")].
+    /// </summary>
+    public Commands InProcess(TextWriter pOut = null)
+    {
+        Environment.SetEnvironmentVariable(Application.PersistentDataVariable, DataDir);
+        Directory.SetCurrentDirectory(RepoRoot);
+        Engine.Reset();
+        Engine.SceneBuilder = Scenes.Load;
+        Engine.BuildScenes = Scenes.BuildOrder;
+        Engine.LoadSceneNow(Scenes.BuildOrder[0]);
+        return new Commands(pOut ?? TextWriter.Null);
     }
 
     public string PathOf(string pName) { return Path.Combine(DataDir, pName); }

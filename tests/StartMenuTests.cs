@@ -11,18 +11,9 @@ using Xunit;
 /// settings rules they rest on (issue 3).
 /// </summary>
 [Collection("Engine")]
-public class StartMenuTests : IDisposable
+public class StartMenuTests
 {
     const string MenuUp = "wait 4.5";
-    readonly string mDataPath = Environment.GetEnvironmentVariable(Application.PersistentDataVariable);
-    readonly string mWorkDir = Directory.GetCurrentDirectory();
-
-    /// <summary>The in-process runs point the data folder and working directory elsewhere: put them back.</summary>
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable(Application.PersistentDataVariable, mDataPath);
-        Directory.SetCurrentDirectory(mWorkDir);
-    }
 
     #region Helpers
     /// <summary>A run whose profiles file holds pNames (the first current, save files PlayerSave0.. in order).</summary>
@@ -60,13 +51,7 @@ public class StartMenuTests : IDisposable
     /// <summary>The start program's scenes run in this process (for what only the engine's state shows), with the input lines.</summary>
     static void RunInProcess(PlayerRun pData, params string[] pInput)
     {
-        Environment.SetEnvironmentVariable(Application.PersistentDataVariable, pData.DataDir);
-        Directory.SetCurrentDirectory(PlayerRun.RepoRoot);
-        Engine.Reset();
-        Engine.SceneBuilder = global::Scenes.Load;
-        Engine.BuildScenes = global::Scenes.BuildOrder;
-        Engine.LoadSceneNow(global::Scenes.BuildOrder[0]);
-        Commands lCommands = new Commands(TextWriter.Null);
+        Commands lCommands = pData.InProcess();
         foreach (string lLine in pInput) { lCommands.Run(lLine); }
     }
     #endregion

@@ -4,11 +4,15 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// The tower, the start cutscene, the end scene and the credits, played from the start with input lines. ToG1 has 6
-/// levels: 0 and 5 match-3 ("Game"), 1 hidden object (HiddenObject01), 2-4 jigsaw, memory, slider ("MiniGames").
+/// The tower, the start cutscene, the end scene and the credits, played from the start with input lines. ToG1's levels
+/// begin 0 match-3 ("Game"), 1 hidden object (HiddenObject01), 2-4 jigsaw, memory, slider ("MiniGames").
 /// </summary>
 public class TowerTests
 {
+    /// <summary>The index of the level set's last level (the top of the tower).</summary>
+    static readonly int LastLevel = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(PlayerRun.RepoRoot, "Assets/Resources/ToG1.json")))
+        .RootElement.GetProperty("mLevels0").GetArrayLength() - 1;
+
     /// <summary>A returning player (see Journey) at pLevel, started from the first build scene with pLines.</summary>
     static PlayerRun Play(int pLevel, Action<PlayerSaveDataIc> pChange, params string[] pLines)
     {
@@ -29,7 +33,7 @@ public class TowerTests
     /// <summary>The save as the win of the last level writes it, before the end scene has been shown.</summary>
     static void LastLevelWon(PlayerSaveDataIc pSave)
     {
-        Completed(pSave, 5);
+        Completed(pSave, LastLevel);
         PlayerStatsToSave lStats = pSave.mPlayerStats;
         lStats.mWholeTowerScroll = lStats.mShowGameEndingCutscene = true;
         pSave.mPlayerStats = lStats;
@@ -78,7 +82,7 @@ public class TowerTests
     [Fact]
     public void ScrollButtonsFollowTheTowerEndsAndMainMenuLeaves()
     {
-        PlayerRun lRun = Play(4, null, Journey.Concat(Journey.ToTower, "click ButtonUp", "wait 0.5", "show", "click ButtonDown",
+        PlayerRun lRun = Play(LastLevel - 1, null, Journey.Concat(Journey.ToTower, "click ButtonUp", "wait 0.5", "show", "click ButtonDown",
             "wait 0.5", "show", "click ButtonMainMenu", "wait 1.5"));
         Before(lRun.Output, "ButtonUp (1820, 640): image ButtonUp; button (not interactable)", "ButtonDown (1820, 440): image ButtonDown; button",
             "ButtonUp (1820, 640): image ButtonUp; button\n", "scene: MainMenu");

@@ -14,6 +14,7 @@ public static partial class Scenes
     static void Game()
     {
         Persistent();
+        Build.Go("PlayerSfxMusic").AddComponent<PlayerSfxMusic>();
         Camera lCam = Build.MainCamera();
         lCam.gameObject.AddComponent<ScreenShakeCamIc>().MainCam = lCam;
         Canvas lCanvas = Build.Canvas();
@@ -42,14 +43,16 @@ public static partial class Scenes
         InputHandlerIc lInput = lPlay.AddComponent<InputHandlerIc>();
         PlayHandler lPlayHandler = lPlay.AddComponent<PlayHandler>();
         lPlayHandler.LevelFader = lFader;
-        GameParts.VisualEffects();
+        VisualEffectsManagerAk lVfx = GameParts.VisualEffects();
 
         RunePowersDisplay lPowers = GameParts.Powers();
         lPlayHandler.mRunePowers = lPowers;
         lInput.mTridentPower = lPowers.mUIObjects[1].GetComponent<RunePowerTrident>();
         lInput.mShufflePower = lPowers.mUIObjects[2].GetComponent<RunePowerShuffle>();
 
-        GameParts.Hud(lCanvas.transform, lFader);
+        GameObject[] lHudObjs = GameParts.Hud(lCanvas.transform, lFader);
+        lVfx.mMovesText = lHudObjs[1];
+        lVfx.mStarEssenceRemaining = lHudObjs[3].GetComponent<RectTransform>();
         lPlayHandler.mGameWonDialog = GameParts.WinDialog(lCanvas.transform);
         lPlayHandler.mGameLostDialog = GameParts.LoseDialog(lCanvas.transform);
         GameParts.Tutorial(lCanvas.transform);
@@ -156,7 +159,7 @@ public static partial class Scenes
         }
 
         /// <summary>VisualEffectsManagerAk at the world origin with the pop-up texts and the effect prefabs the jobs reach.</summary>
-        internal static void VisualEffects()
+        internal static VisualEffectsManagerAk VisualEffects()
         {
             VisualEffectsManagerAk lVfx = Build.Go("VisualEffects").AddComponent<VisualEffectsManagerAk>();
             for (int i = 0; i < 5; i++)
@@ -200,6 +203,17 @@ public static partial class Scenes
             Build.SpriteOn(lVfx.mLightning, "Lightning");
             lVfx.mShuffleEffects = Build.Prefab("ShuffleEffects");
             lVfx.mShuffleEffects.AddComponent<PEffectShuffle>().ParticleSystems = new ParticleSystem[] { lVfx.mShuffleEffects.AddComponent<ParticleSystem>() };
+            lVfx.PrefabMatchMadeLife = Build.Prefab("MatchMadeLife", true);
+            lVfx.PrefabMatchMadeLife.AddComponent<TextMeshProUGUI>();
+            lVfx.PrefabMatchMadeLife.AddComponent<EffectMatchMadeLife>();
+            lVfx.PrefabStarEssence = Build.Prefab("StarEssence");
+            lVfx.PrefabStarEssence.AddComponent<ParticleSystem>();
+            lVfx.PrefabStarEssence.AddComponent<SpriteRenderer>();
+            lVfx.PrefabStarEssence.AddComponent<SpriteAnimSimpleIc>().mSprArray = new Sprite[] { Build.Blank("StarEssence") };
+            lVfx.PrefabStarEssence.AddComponent<EffectStarEssence>();
+            lVfx.PrefabLavaSquareExplodes = Build.Prefab("LavaSquareExplodes");
+            lVfx.PrefabLavaSquareExplodes.AddComponent<ParticleSystem>();
+            return lVfx;
         }
 
         /// <summary>The burst of a removed rune (PEffectMatchMade and its particle systems).</summary>
@@ -263,8 +277,8 @@ public static partial class Scenes
             return lGo;
         }
 
-        /// <summary>UIHud with its objects in UIObjIDs order, the menu buttons wired to OnButtonPress, the in-game menu and the options panel.</summary>
-        internal static void Hud(Transform pCanvas, PanelFadeToBlack pFader)
+        /// <summary>UIHud with its objects in UIObjIDs order (given back), the menu buttons wired to OnButtonPress, the in-game menu and the options panel.</summary>
+        internal static GameObject[] Hud(Transform pCanvas, PanelFadeToBlack pFader)
         {
             GameObject lGo = Build.Ui("Hud", pCanvas, 0f, 480f, 1920f, 120f);
             UIHud lHud = lGo.AddComponent<UIHud>();
@@ -313,6 +327,7 @@ public static partial class Scenes
             lMenu.SetActive(false);
             lObjs[14] = Prefabs.OptionsPanel(pCanvas).gameObject;
             lHud.UIObjs = lObjs;
+            return lObjs;
         }
 
         /// <summary>UIWinDialog with its objects in UIIDs order, the trophy and door panels; a click on it goes to OnClick.</summary>

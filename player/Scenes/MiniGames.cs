@@ -14,6 +14,7 @@ public static partial class Scenes
     {
         Build.MainCamera();
         Persistent();
+        Build.Go("MiniGamePlaySfx").AddComponent<MiniGamePlaySfx>();
         Transform lUi = Build.Canvas().transform;
         Build.Go("MiniGamePlaystatsManager").AddComponent<MiniGamePlaystatsManager>();
         MiniGameManager lManager = Build.Go("MiniGameManager").AddComponent<MiniGameManager>();
