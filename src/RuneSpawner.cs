@@ -345,7 +345,6 @@ public class RuneSpawner : MonoBehaviour {
             // Spawning and falling pause while any caller holds ToggleAutoRuneFall(false), and
             // while queued bonus runes are placed. Falling and spawning take turns on alternate
             // frames, so spawners see the board after the falls have settled.
-            if (UnityEngine.Time.frameCount % 100 == 0) { string dbg = "DBGF1 disables " + this.mCounterDisables; foreach (var q in this.mSpSpecialRunes) dbg += " | " + q.mSpawnRuneID + " at " + q.mSpawnOnSquare.mY + "," + q.mSpawnOnSquare.mX + " " + q.mSpawnOnSquare.mSquare.mState + " tc " + q.mTestCount; UnityEngine.Debug.Log(dbg); }
             if (this.mCounterDisables <= 0 && !SpawnQueuedRunes()) {
                 if (this.mUpdateCount % 2 == 0) {
                     AutoRunefall(false);

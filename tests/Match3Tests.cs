@@ -9,7 +9,9 @@ using Xunit;
 
 /// <summary>
 /// The match-3 levels (scene "Game") played from the start: a returning player at level 0 (three COVERED squares,
-/// 30 moves) or level 5 (3 moves, 40 seconds) goes through the menu and the tower into the level. The runes are
+/// 30 moves), level 5 (3 moves, 40 seconds), level 6 (three colours, the big-match runes 2, 3, 4, the life, death and
+/// multiplier runes 7, 8, 10) or level 7 (a bottom row of tiles) goes through the menu and the tower into the level;
+/// levels 6 and 7 have squares that take three flips, so that no test wins them by chance. The runes are
 /// random, so the tests read the board from `show` between input lines and pick their swaps from it.
 /// </summary>
 public class Match3Tests
@@ -57,9 +59,13 @@ public class Match3Tests
             return m.Success ? m.Groups[1].Value : null;
         }
 
-        /// <summary>Waits until every playable square holds a rune and no match stands; gives back runes and square types by (y, x).</summary>
+        /// <summary>
+        /// Waits until every playable square holds a rune, no match stands and nothing changes for half a second; gives
+        /// back runes and square types by (y, x).
+        /// </summary>
         public (Dictionary<(int, int), int> Runes, Dictionary<(int, int), string> Types) Board()
         {
+            Dictionary<(int, int), int> lWas = null;
             for (int i = 0; ; i++)
             {
                 string lShow = Send("show");
@@ -74,7 +80,8 @@ public class Match3Tests
                     if (lSquares.TryGetValue(m.Groups[1].Value, out var s)) { lRunes[(s.Item1, s.Item2)] = int.Parse(m.Groups[2].Value); }
                 }
                 var lTypes = lSquares.Values.ToDictionary(s => (s.Item1, s.Item2), s => s.Item3);
-                if ((lRunes.Count == lSquares.Count && Matched(lRunes).Count == 0) || i == 20) { return (lRunes, lTypes); }
+                if ((lRunes.Count == lTypes.Values.Count(Holds) && Matched(lRunes).Count == 0 && lWas != null && lWas.SequenceEqual(lRunes)) || i == 20) { return (lRunes, lTypes); }
+                lWas = lRunes;
                 Send("wait 0.5");
             }
         }
@@ -101,6 +108,12 @@ public class Match3Tests
             mProc.WaitForExit(60000);
             File.WriteAllText(Run.PathOf("output.txt"), Output);
         }
+    }
+
+    /// <summary>Whether a square of this type holds a rune (level 7's bottom row has tiles that do not).</summary>
+    static bool Holds(string pType)
+    {
+        return pType == "CLEARED" || pType == "INVISIBLE" || pType.StartsWith("COVERED");
     }
 
     /// <summary>The runes in lines of three or more.</summary>
@@ -166,19 +179,37 @@ public class Match3Tests
     }
 
     [Fact]
-    public void FullTridentFlipsTheSquareClickedAndFullShuffleMovesTheRunes()
+    public void FullTridentFlipsTheSquareClickedAndStrikesLifeRunesAndFullShuffleMovesTheRunes()
     {
-        using Session s = new Session(0);
+        using Session s = new Session(6);
         var (lBefore, lTypes) = s.Board();
         var (y, x) = lTypes.First(t => t.Value == "COVERED").Key;
+        int lLeft = int.Parse(s.Text(s.Send("show"), "TextGoldLeftNo"));
         string lShow = s.Send("click SpritePowerTridentBase", $"click Square_{y}_{x}", "wait 1", "show");
         Assert.Matches($@"Square_{y}_{x} \([^)]*\): sprite SquareCLEARED", lShow);
-        Assert.True(int.Parse(s.Text(lShow, "TextGoldLeftNo")) < lTypes.Count(t => t.Value == "COVERED"));
+        Assert.True(int.Parse(s.Text(lShow, "TextGoldLeftNo")) < lLeft);
 
         (lBefore, _) = s.Board();
         s.Send("wait 3", "click SpritePowerShuffleBase", "click Square_7_7", "wait 3");
         var (lAfter, _) = s.Board();
-        Assert.True(lAfter.Count(r => lBefore[r.Key] != r.Value) > 75);
+        Assert.True(lAfter.Count(r => lBefore.TryGetValue(r.Key, out int b) && b != r.Value) > 75);
+
+        // The trident, full again, strikes a life rune (a move back), then a death rune (a move more).
+        foreach (var (lId, lChange) in new[] { (7, 1), (8, -1) })
+        {
+            s.Send("wait 10");
+            for (int i = 0; i < 20 && !lAfter.ContainsValue(lId); i++)
+            {
+                var lSwap = Swaps(lAfter).First(w => w.Cells.Count > 0 && lAfter[w.A] > 10 && lAfter[w.B] > 10);
+                s.Swap(lSwap.A, lSwap.B, 1f);
+                (lAfter, _) = s.Board();
+            }
+            var lAt = lAfter.First(r => r.Value == lId).Key;
+            int lMoves = int.Parse(s.Text(s.Send("show"), "TextMovesLeftNo"));
+            s.Send("click SpritePowerTridentBase", $"click Square_{lAt.Item1}_{lAt.Item2}", "wait 1");
+            (lAfter, _) = s.Board();
+            Assert.Equal(lMoves + lChange, int.Parse(s.Text(s.Send("show"), "TextMovesLeftNo")));
+        }
         NoErrors(s);
     }
 
@@ -296,8 +327,6 @@ public class Match3Tests
         return new[] { pA, pB }.Select(c => LineCount(lAfter, c)).Select(n => n == 4 ? 3 : n == 5 || n == 6 ? 4 : n == 7 ? 2 : 0).Where(id => id > 0).ToList();
     }
 
-    static string Dump(Dictionary<(int, int), int> r) { var sb = new System.Text.StringBuilder(); for (int y = 2; y < 12; y++) { for (int x = 2; x < 17; x++) sb.Append(r.TryGetValue((y, x), out int v) ? v.ToString().PadLeft(3) : "  ."); sb.AppendLine(); } return sb.ToString(); }
-
     static IEnumerable<(int, int)> Around((int, int) pAt, int pFrom, int pTo, bool pDiagonals)
     {
         for (int dy = pFrom; dy <= pTo; dy++)
@@ -312,50 +341,81 @@ public class Match3Tests
     /// <summary>Asserts that each of the cells that still had a layer to lose (they hold runes, not yet cleared) has been flipped.</summary>
     static void Flipped(IEnumerable<(int, int)> pCells, Dictionary<(int, int), string> pBefore, Dictionary<(int, int), string> pAfter, string pWhat)
     {
-        var lCells = pCells.Where(c => pBefore.TryGetValue(c, out string t) && (t == "INVISIBLE" || t.StartsWith("COVERED"))).ToList();
-        Assert.True(lCells.Count > 0, pWhat + ": nothing to flip " + string.Join(",", pCells.Select(c => c + (pBefore.TryGetValue(c, out string t) ? t : "-"))));
+        var lCells = pCells.Where(c => pBefore.TryGetValue(c, out string t) && t != "CLEARED" && Holds(t)).ToList();
+        Assert.True(lCells.Count > 0, pWhat + ": nothing to flip");
         Assert.All(lCells, c => Assert.True(pBefore[c] != pAfter[c], $"{pWhat}: {c} still {pAfter[c]}"));
     }
 
-    [Fact]
-    public void LinesOfFourToSevenMakeBombBigBombAndColourRunesWhichFlipWhatTheirCodeSays()
+    [Theory]
+    [InlineData(3)]
+    [InlineData(4)]
+    [InlineData(2)]
+    public void LinesOfFourToSevenMakeBombBigBombAndColourRunesWhichFlipWhatTheirCodeSays(int pId)
     {
         using Session s = new Session(6);
-        HashSet<int> lMade = new HashSet<int>(), lUsed = new HashSet<int>();
-        for (int i = 0; i < 40 && (lMade.Count < 3 || lUsed.Count < 3); i++)
+        for (int i = 0; i < 40; i++)
         {
             var (lRunes, lTypes) = s.Board();
-            int lId = new[] { 2, 3, 4 }.FirstOrDefault(id => !lUsed.Contains(id) && lRunes.ContainsValue(id));
-            if (lId == 0)
+            if (!lRunes.ContainsValue(pId))
             {
-                // The swap that makes a special rune not made or not tried yet, else the smallest plain match.
+                // A swap that makes the rune if there is one, else the biggest match (rune 2 also comes of ten matches by themselves).
                 var lSwap = Swaps(lRunes).Where(w => w.Cells.Count > 0 && lRunes[w.A] > 10 && lRunes[w.B] > 10).Select(w => (w.A, w.B, w.Cells, Ids: Specials(lRunes, w.A, w.B)))
-                    .OrderByDescending(w => w.Ids.Count(id => !lMade.Contains(id) || !lUsed.Contains(id))).ThenBy(w => w.Ids.Count).ThenBy(w => w.Cells.Count).First();
+                    .OrderByDescending(w => w.Ids.Contains(pId)).ThenBy(w => w.Ids.Count).ThenByDescending(w => w.Cells.Count).First();
                 s.Swap(lSwap.A, lSwap.B, 1f);
                 var (lAfter, _) = s.Board();
-                // (Unless a chain of matched special runes went off meanwhile.)
-                if (new[] { 2, 3, 4 }.Any(id => lAfter.Values.Count(v => v == id) < lRunes.Values.Count(v => v == id))) { continue; }
-                foreach (int id in lSwap.Ids)
+                if (lSwap.Ids.Contains(pId) && new[] { 2, 3, 4 }.All(id => lAfter.Values.Count(v => v == id) >= lRunes.Values.Count(v => v == id)))
                 {
-                    if (!(lAfter.Values.Count(v => v == id) > lRunes.Values.Count(v => v == id))) { File.WriteAllText("/tmp/f1/dbg.txt", Dump(lRunes) + "\n" + Dump(lAfter)); }
-                    Assert.True(lAfter.Values.Count(v => v == id) > lRunes.Values.Count(v => v == id), $"no rune {id} made by swap {lSwap.A} {lSwap.B}");
-                    lMade.Add(id);
+                    Assert.True(lAfter.ContainsValue(pId), $"no rune {pId} made by swap {lSwap.A} {lSwap.B}");
                 }
-                // Ten matches by themselves in a row (within 10 s) also make rune 2.
-                if (lAfter.ContainsValue(2)) { lMade.Add(2); }
                 continue;
             }
             // Swapped with a neighbour (one that makes no match, if any), the special rune goes off where it lands.
-            var lAt = lRunes.First(r => r.Value == lId).Key;
+            var lAt = lRunes.First(r => r.Value == pId).Key;
             var lTo = Around(lAt, -1, 1, false).Where(c => lRunes.TryGetValue(c, out int r) && r > 10).OrderBy(c => Matched(Swapped(lRunes, lAt, c)).Count).First();
             s.Swap(lAt, lTo, 3f);
             var (_, lTypesAfter) = s.Board();
-            var lHit = lId == 3 ? Around(lTo, -1, 1, true) : lId == 4 ? Around(lTo, -3, 3, false)
+            var lHit = pId == 3 ? Around(lTo, -1, 1, true) : pId == 4 ? Around(lTo, -3, 3, false)
                 : lRunes.Where(r => r.Value == lRunes[lTo] && r.Key != lTo).Select(r => r.Key).Append(lAt);
-            Flipped(lHit, lTypes, lTypesAfter, "rune " + lId);
-            lUsed.Add(lId);
+            Flipped(lHit, lTypes, lTypesAfter, "rune " + pId);
+            NoErrors(s);
+            return;
         }
-        Assert.True(lMade.Count == 3 && lUsed.Count == 3, string.Join(",", lMade) + " / " + string.Join(",", lUsed));
+        Assert.Fail("no rune " + pId);
+    }
+
+    /// <summary>
+    /// Level 7's bottom row: spear thrower right, spear thrower up, rune remover, fire blower up, exploder, star essence.
+    /// The rune above one, struck by the trident, sets it off.
+    /// </summary>
+    [Theory]
+    [InlineData(14, "EXPLODER")]
+    [InlineData(5, "SPEAR_THROWER_UP")]
+    [InlineData(11, "FIRE_BLOWER_UP")]
+    [InlineData(8, "RUNE_REMOVER")]
+    [InlineData(2, "SPEAR_THROWER_RIGHT")]
+    public void TilesBesideARemovedRuneClearTheirLineTheirColourOrTheirNeighbours(int x, string pName)
+    {
+        using Session s = new Session(7);
+        var (lRunes, lTypes) = s.Board();
+        Assert.Equal(pName, lTypes[(11, x)]);
+        s.Send("click SpritePowerTridentBase", $"click Square_10_{x}", "wait 2");
+        var (_, lAfter) = s.Board();
+        if (x == 14)
+        {
+            // The exploder, cleared, flips the star essence beside it.
+            Assert.Equal("CLEARED", lAfter[(11, 14)]);
+            Assert.Equal("CLEARED", lAfter[(11, 15)]);
+        }
+        else if (x == 8)
+        {
+            // The remover takes all the runes of one colour.
+            Assert.Contains(Enumerable.Range(11, 5), id => lRunes.Count(r => r.Value == id) > 10 && lRunes.Where(r => r.Value == id).All(r => lAfter[r.Key] != lTypes[r.Key]));
+        }
+        else
+        {
+            // The throwers up sweep their column, the thrower right its row up to the next tile.
+            Flipped(x == 2 ? new[] { (11, 3), (11, 4) } : Enumerable.Range(2, 8).Select(y => (y, x)), lTypes, lAfter, pName);
+        }
         NoErrors(s);
     }
 }
