@@ -1,11 +1,13 @@
 using System.Linq;
 using System.Text.Json;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The hidden-object level (ToG1 level 1, scene "HiddenObject01": Lantern, Scroll and Vase to find, Sword not in the
 /// round), played from the start by a returning player.
 /// </summary>
+[Collection("Engine")]
 public class HiddenObjectTests
 {
     /// <summary>Runs from the first build scene into the level, then the input lines.</summary>
@@ -65,6 +67,20 @@ public class HiddenObjectTests
         Assert.Equal(0, lStats.GetProperty("mStars").GetInt32());
     }
 
+    /// <summary>Where the found object's flight ends and the list tip's pointer stand on the screen, through the camera.</summary>
+    [Fact]
+    public void FoundObjectsFlightEndsOnItsEntry_ListTipPointsAtTheList()
+    {
+        PlayerRun lRun = new PlayerRun();
+        Journey.SeedReturningPlayer(lRun, 1);
+        Commands lCommands = lRun.InProcess();
+        foreach (string lLine in Journey.Concat(Journey.ToLevel, "click Lantern", "wait 2.15")) { lCommands.Run(lLine); }
+        string Ui(string pName) => ((Vector2)Commands.Find(pName).transform.position).ToString();
+        string Drawn(string pName) => ((Vector2)Camera.main.WorldToScreenPoint(Commands.Find(pName).transform.position)).ToString();
+        Assert.Equal(Ui("HOGText(Clone)#0"), Drawn("LanternFound"));
+        Assert.Equal(Ui("HOGListPanel"), Drawn("Indicator"));
+    }
+
     [Fact]
     public void HintAsksToWaitUntilRefilledThenPointsAtARemainingObject()
     {
@@ -72,7 +88,7 @@ public class HiddenObjectTests
         string[] lShows = Shows(lRun);
         Assert.EndsWith("text \"Please wait for the hint to refill.\"", Line(lShows[0], "InfoText"));
         Assert.Equal("", Line(lShows[0], "HintParticles"));
-        Assert.Contains(Line(lShows[1], "HintParticles"), new[] { "HintParticles (-200, 50): particles playing", "HintParticles (200, 150): particles playing" });
+        Assert.Contains(Line(lShows[1], "HintParticles"), new[] { "HintParticles (760, 590): particles playing", "HintParticles (1160, 690): particles playing" });
     }
 
     [Fact]

@@ -14,12 +14,14 @@ public static partial class Scenes
     /// </summary>
     static void HiddenObject()
     {
-        Build.MainCamera();
+        // The camera looks at the canvas's middle, one world unit a pixel: the scene's objects and the canvas share one
+        // space, so a list entry's world point is where the found object flies to.
+        Build.MainCamera().transform.position = new Vector3(960f, 540f, -10f);
         Persistent();
 
         HOGHandler lHog = Build.Go("HOGHandler").AddComponent<HOGHandler>();
         lHog.ObjectsAll = new GameObject[sHogObjects.Length];
-        for (int i = 0; i < sHogObjects.Length; i++) { lHog.ObjectsAll[i] = HogObject(sHogObjects[i], -600f + 400f * i, 150f - 100f * (i % 2)); }
+        for (int i = 0; i < sHogObjects.Length; i++) { lHog.ObjectsAll[i] = HogObject(sHogObjects[i], 360f + 400f * i, 690f - 100f * (i % 2)); }
         lHog.mHOGData = new HOGData[]
         {
             new HOGData
@@ -131,6 +133,6 @@ public static partial class Scenes
         GameObject lIndicator = Build.Go("Indicator", lT);
         lIndicator.AddComponent<SpriteRenderer>();
         Build.Go("IndicatorGlow", lIndicator.transform).AddComponent<SpriteRenderer>();
-        Build.Go("SceneObjBanner", null, 0, 300);
+        Build.Go("SceneObjBanner", null, 960, 840);
     }
 }
