@@ -395,6 +395,8 @@ public class AudioManager : MonoBehaviour
                 return null;
             }
 
+            Src.volume = 1f;
+
             if (pDelay <= 0.001f)
             {
                 Src.clip = Data.mAudioClip;
@@ -448,6 +450,7 @@ public class AudioManager : MonoBehaviour
             Src.playOnAwake = false;
             Src.clip = Data.mAudioClip;
             Src.loop = pLoop;
+            Src.volume = 1f;
             
             if (pDelay <= 0.001f)
             {

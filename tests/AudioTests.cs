@@ -46,12 +46,10 @@ public class AudioTests
         "click Scroll", "click Vase", "click Sword" };
 
     /// <summary>
-    /// Job 2: the hidden-object events play their sounds, a pick-up no more than twice at once (four objects found in
-    /// one go); the end scene's voice, faded out as it leaves, does not leave its pooled source silent for the next
-    /// level's win voice.
+    /// A returning player who won the whole tower replays hidden-object level 1 (`show` as it plays), wins it and goes
+    /// through the end scene, whose voice fades out as it leaves for the credits; then pThen.
     /// </summary>
-    [Fact]
-    public void EventSoundsKeepTheirCapAndAFadedSourceIsHeardAgain()
+    static PlayerRun AfterTheEndScene(params string[] pThen)
     {
         PlayerRun lRun = new PlayerRun();
         Journey.SeedReturningPlayer(lRun, 0, 0, 1, pSave =>
@@ -62,15 +60,53 @@ public class AudioTests
             pSave.mPlayerStats = lStats;
             pSave.mShowEndCutScene = true;
         });
-        lRun.Run(null, Journey.Concat(Journey.ToTower, ReplayHiddenObjects).Concat(new[] { "show", "--", "wait 7", "click WinButtonOK",
+        return lRun.Run(null, Journey.Concat(Journey.ToTower, ReplayHiddenObjects).Concat(new[] { "show", "--", "wait 7", "click WinButtonOK",
             "wait 10", "key Escape", "wait 1.2", "key Escape", "wait 1.8", "click Choice1", "wait 1", "click OutcomeText", "wait 1.5",
-            "key Escape", "wait 6.5", "click Play", "wait 3.5" }).Concat(ReplayHiddenObjects).Concat(new[] { "wait 2.5", "show", "--" }).ToArray());
+            "key Escape", "wait 6.5" }).Concat(pThen).ToArray());
+    }
+
+    /// <summary>
+    /// Job 2: the hidden-object events play their sounds, a pick-up no more than twice at once (four objects found in
+    /// one go); the end scene's voice, faded out as it leaves, does not leave its pooled source silent for the next
+    /// level's win voice.
+    /// </summary>
+    [Fact]
+    public void EventSoundsKeepTheirCapAndAFadedSourceIsHeardAgain()
+    {
+        PlayerRun lRun = AfterTheEndScene(Journey.Concat(new[] { "click Play", "wait 3.5" }, ReplayHiddenObjects).Concat(new[] { "wait 2.5", "show", "--" }).ToArray());
         List<string> lShows = Shows(lRun);
         Assert.Equal(1f, Volume(lShows[0], "hog"));
         Assert.Equal(2, Regex.Matches(lShows[0], "oneshot sfx_ObjectPickup vol 1.00").Count);
         Assert.Contains("scene: EndScene", lRun.Output);
         Assert.Contains("oneshot sfx_LevelComplete vol 1.00", lShows[1]);
         Assert.Equal(1f, Volume(lShows[1], "voice_level_complete"));
+    }
+
+    /// <summary>Issue 18: that faded voice source, taken again by a new profile's start cutscene for its voice (PlayMusic), is heard.</summary>
+    [Fact]
+    public void AFadedSourceIsHeardAgainThroughPlayMusic()
+    {
+        PlayerRun lRun = AfterTheEndScene("click ChangePlayer", "wait 1", "click AddPlayer", "wait 1", "type TextEntry Cid", "click OKButton1",
+            "wait 1", "click ProfileDone", "wait 1", "click Play", "wait 1", "click ConfirmDifficultySelect", "wait 1",
+            "click ConfirmTimeModeSelect", "wait 1.5", "show", "--");
+        Assert.Contains("scene: Cutscene", lRun.Output);
+        Assert.Equal(1f, Volume(Shows(lRun)[1], "voice_cutscene_01"));
+    }
+
+    /// <summary>
+    /// Issue 18: PlaySfxMusicHelper, among the persistent objects, plays its table's rows: the loading music when a
+    /// level is chosen to replay (until the level's start fades it), a sound when all hidden objects are found.
+    /// </summary>
+    [Fact]
+    public void SfxMusicHelperPlaysWhatItsEventsMap()
+    {
+        PlayerRun lRun = new PlayerRun();
+        Journey.SeedReturningPlayer(lRun, 1, pChange: pSave => pSave.mPlayerStats.mCountLevelsCompleted = 1);
+        List<string> lShows = Shows(lRun.Run(null, Journey.Concat(Journey.ToTower, ReplayHiddenObjects.Take(3).ToArray()).Concat(new[] { "wait 0.5",
+            "show", "--" }).Concat(ReplayHiddenObjects.Skip(3)).Concat(new[] { "wait 2.5", "show", "--" }).ToArray()));
+        Assert.Equal(1f, Volume(lShows[0], "Loading"));
+        Assert.Equal(-1f, Volume(lShows[1], "Loading"));
+        Assert.Contains("oneshot sfx_magic_happens vol 1.00", lShows[1]);
     }
 
     /// <summary>

@@ -55,7 +55,19 @@ public static partial class Scenes
         Build.Go("DialogSpawner").AddComponent<DialogSpawner>();
         Build.Go("TutorialScript").AddComponent<TutorialScript>();
         Audio();
+        SfxMusicHelper();
         Achievements();
+    }
+
+    /// <summary>
+    /// PlaySfxMusicHelper's tables: all hidden objects found plays a sound; a level chosen to replay plays the loading
+    /// music, which the level's start fades out as it fades "Loading" at the game's start.
+    /// </summary>
+    static void SfxMusicHelper()
+    {
+        PlaySfxMusicHelper lHelper = Build.Go("PlaySfxMusicHelper").AddComponent<PlaySfxMusicHelper>();
+        lHelper.mSfxVec = new[] { new PlaySfxMusicHelper.PlayInfo { mType = PlaySfxMusicHelper.PlayType.Sfx, mEventToListen = "HOGObjectsAllFound", mToPlay = "sfx_magic_happens" } };
+        lHelper.mMusicVec = new[] { new PlaySfxMusicHelper.PlayInfo { mType = PlaySfxMusicHelper.PlayType.Music, mEventToListen = "StartPlayingLevel", mToPlay = "Loading" } };
     }
 
     static readonly string[] sMusic =
