@@ -584,18 +584,16 @@ public class VillageScreen : MonoBehaviour
         if (mGoldShownCount != mGoldCurCount)
         {
             if ((mGoldShownCount < mGoldCurCount && mGoldDiffCount < 2) || 
-                (mGoldShownCount > mGoldCurCount && mGoldDiffCount > 2))
+                (mGoldShownCount > mGoldCurCount && mGoldDiffCount > 1))
             {
                 mGoldShownCount = mGoldCurCount;
             }
             else
             {
-                // The label shows the value from before this frame's step.
-                goldCount.text   = ((int)mGoldShownCount).ToString();
-
                 mGoldShownCount  += mGoldDiffCount * Time.deltaTime;
                 resourceChanged = true;
             }
+            goldCount.text   = ((int)mGoldShownCount).ToString();
         }
 
         if (playerStats.mPlrSaveData.mResources[1] != mIronCurCount)
@@ -610,17 +608,16 @@ public class VillageScreen : MonoBehaviour
         if (mIronShownCount != mIronCurCount)
         {
             if ((mIronShownCount < mIronCurCount && mIronDiffCount < 2) || 
-                (mIronShownCount > mIronCurCount && mIronDiffCount > 2))
+                (mIronShownCount > mIronCurCount && mIronDiffCount > 1))
             {
                 mIronShownCount = mIronCurCount;
             }
             else
             {
-                ironCount.text   = ((int)mIronShownCount).ToString();
-
                 mIronShownCount  += mIronDiffCount * Time.deltaTime;
                 resourceChanged = true;
             }
+            ironCount.text   = ((int)mIronShownCount).ToString();
         }
 
         if (playerStats.mPlrSaveData.mResources[2] != mWoodCurCount)
@@ -635,17 +632,16 @@ public class VillageScreen : MonoBehaviour
         if (mWoodShownCount != mWoodCurCount)
         {
             if ((mWoodShownCount < mWoodCurCount && mWoodDiffCount < 2) || 
-                (mWoodShownCount > mWoodCurCount && mWoodDiffCount > 2))
+                (mWoodShownCount > mWoodCurCount && mWoodDiffCount > 1))
             {
                 mWoodShownCount = mWoodCurCount;
             }
             else
             {
-                woodCount.text   = ((int)mWoodShownCount).ToString();
-
                 mWoodShownCount  += mWoodDiffCount * Time.deltaTime;
                 resourceChanged = true;
             }
+            woodCount.text   = ((int)mWoodShownCount).ToString();
         }
 
         if (playerStats.mPlrSaveData.mResources[3] != mStoneCurCount)
@@ -660,17 +656,16 @@ public class VillageScreen : MonoBehaviour
         if (mStoneShownCount != mStoneCurCount)
         {
             if ((mStoneShownCount < mStoneCurCount && mStoneDiffCount < 2) || 
-                (mStoneShownCount > mStoneCurCount && mStoneDiffCount > 2))
+                (mStoneShownCount > mStoneCurCount && mStoneDiffCount > 1))
             {
                 mStoneShownCount = mStoneCurCount;
             }
             else
             {
-                stoneCount.text  = ((int)mStoneShownCount).ToString();
-
                 mStoneShownCount += mStoneDiffCount * Time.deltaTime;
                 resourceChanged = true;
             }
+            stoneCount.text  = ((int)mStoneShownCount).ToString();
         }
         
         // Music Playing

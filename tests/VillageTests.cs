@@ -8,14 +8,14 @@ using Xunit;
 /// </summary>
 public class VillageTests
 {
-    /// <summary>A player at pLevel with 50 gold, 30 iron, 40 wood, 30 stone and 7 star essence (index 4).</summary>
-    static PlayerRun Seeded(int pLevel, int pCutsceneIx = 0)
+    /// <summary>A player at pLevel with pResources (gold, iron, wood, stone, star essence), by default 50, 30, 40, 30, 7.</summary>
+    static PlayerRun Seeded(int pLevel, int pCutsceneIx = 0, params int[] pResources)
     {
         PlayerRun lRun = new PlayerRun();
         Journey.SeedReturningPlayer(lRun, pLevel, pChange: s =>
         {
             s.mCutsceneIx = pCutsceneIx;
-            int[] lResources = { 50, 30, 40, 30, 7 };
+            int[] lResources = pResources.Length > 0 ? pResources : new[] { 50, 30, 40, 30, 7 };
             for (int i = 0; i < lResources.Length; i++) { s.mResources[i] = lResources[i]; }
         });
         return lRun;
@@ -80,5 +80,25 @@ public class VillageTests
         Assert.Contains(": image AchievementLocked_GrandmasterMatcher; button (not interactable)", lRun.Output);
         Assert.Contains("LevelHeading (960, 740): text \"Level 1\"", lRun.Output);
         Assert.Equal("Game", lRun.LastScene);
+    }
+
+    [Fact]
+    public void CountersEndOnTheSavesCountsAChangeOfOneOrTwoToo()
+    {
+        string lOut = Seeded(3, 0, 12, 1, 2, 100).Run("Village", "wait 4", "show").Output;
+        Assert.Contains("GoldCountText (860, 1030): text \"12\"", lOut);
+        Assert.Contains("IronCountText (1010, 1030): text \"1\"", lOut);
+        Assert.Contains("WoodCountText (1160, 1030): text \"2\"", lOut);
+        Assert.Contains("StoneCountText (1310, 1030): text \"100\"", lOut);
+    }
+
+    [Fact]
+    public void FirstLevelStartedFromTheVillageDealsTheStoneAndIronRunesOfTheFirstRepairs()
+    {
+        // Runes 17-19 give stone and 20-22 iron on a win (PlayStatsManagerIc._CopyStatsToSaveGameOnWin).
+        PlayerRun lRun = Seeded(0, 1).Run("Village", "wait 2", "click Play", "wait 1", "click Start", "wait 6", "show");
+        Assert.Equal("Game", lRun.LastScene);
+        Assert.Matches(@"RuneBase \([^)]*\): sprite Rune17_0", lRun.Output);
+        Assert.Matches(@"RuneBase \([^)]*\): sprite Rune20_0", lRun.Output);
     }
 }
