@@ -134,7 +134,7 @@ public class MinigameUIHud : MonoBehaviour
         }
         else if (pButtonID == (int)UIObjIDs.ButtonOptions)
         {
-            UIObjs[9].GetComponent<OptionsPanel>().Fade(true, 0.3f, 0.2f);
+            UIObjs[9].GetComponent<OptionsPanel>().Fade(true, 0.3f, 0.2f, true);
         }
         else if (pButtonID == (int)UIObjIDs.ButtonResume)
         {

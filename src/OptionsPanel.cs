@@ -14,6 +14,7 @@ public class OptionsPanel : MonoBehaviour {
     private bool mPlayCheckBoxSfx;
     private PlrGameSettingsManager.PlayerGameSettingsData mPlrGameSettingsData;
     private float mSfxChangeTimer;
+    private bool mGameIsPlaying;
 
     private List<Toggle> mTogglesDifficulty = new List<Toggle>();
     private List<Toggle> mTogglesLevelLoseMode = new List<Toggle>();
@@ -156,6 +157,7 @@ public class OptionsPanel : MonoBehaviour {
 
             AudioManager.PlaySfx("sfx_dialog_appears_whoosh");
             gameObject.SetActive(true);
+            mGameIsPlaying = pGameIsPlaying;
             InitSliders(pGameIsPlaying);
             LeanTween.alphaCanvas(gameObject.GetComponent<CanvasGroup>(), 1.0f, pTimer).setDelay(pDelay);
 
@@ -259,8 +261,10 @@ public class OptionsPanel : MonoBehaviour {
                 PlrGameSettingsManager.SavePlrSettings(mPlrGameSettingsData);
 
                 /* Update the save game file with any changes to the game settings that made sense to save as part of the
-                 *  player's save data/ progress */
-                GameManagerIc.LoadSaveGame();
+                 *  player's save data/ progress; during a round the save is not reloaded into it */
+                if (!mGameIsPlaying) {
+                    GameManagerIc.LoadSaveGame();
+                }
                 PlayerSaveDataIc aSaveData = SaveGameManager.GetSaveData();
                 aSaveData.mCurDifficulty = mPlrGameSettingsData.mDifficultyLevel;
                 aSaveData.mCurLossCondition = mPlrGameSettingsData.mEndingMode;

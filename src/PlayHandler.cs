@@ -285,7 +285,7 @@ public class PlayHandler : MonoBehaviour
 	System.Collections.IEnumerator EnqueueSceneSwitchDelayed (string pSceneToSwitchTo, float pDelay)
 	{
 		yield return new WaitForSeconds (pDelay);
-		GameEventManagerIc.EnqueueEvent ("EnqueueSceneSwitch", pSceneToSwitchTo);
+		GameEventManagerIc.EnqueueEvent ("EnqueueSceneSwitch", new object[] { pSceneToSwitchTo });
 	}
 	
 	bool HasPlayerWon ()

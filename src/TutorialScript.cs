@@ -1242,5 +1242,15 @@ public class TutorialScript : MonoBehaviour
         // Zeroing the timer makes the next gameplay update hide the current tip and save progress.
         _mInstance.mDelayTimer = 0f;
     }
+
+    public static void FinishStartHelp()
+    {
+        // The start help's done button: the save marks it finished, which lets the tips that wait for it show.
+        _mInstance.mPlayStats.mPlrSaveData.mStartHelpFinished = true;
+        SaveGameManager.SetSaveData(_mInstance.mPlayStats.mPlrSaveData);
+        SaveGameManager.Save();
+        _mInstance.mHelpAnimPanel.SetActive(false);
+        _mInstance.StartShowingMakeMatchTut();
+    }
     #endregion
 }

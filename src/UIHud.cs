@@ -518,10 +518,10 @@ public class UIHud : MonoBehaviour
 		
 		if (mScoreShowing < mScoreCur)
 		{
-			mScoreText.text = mScoreShowing.ToString(); 
 			mScoreShowing  += mDScore;
-			if ( Mathf.Abs(mDScore) < 2 )
+			if ( Mathf.Abs(mDScore) < 2 || mScoreShowing > mScoreCur )
 				mScoreShowing = mScoreCur;
+			mScoreText.text = mScoreShowing.ToString(); 
 		}
 	}
 

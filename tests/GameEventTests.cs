@@ -38,6 +38,20 @@ public class GameEventTests
     }
 
     [Fact]
+    public void PlayHandlersDelayedSceneSwitchReachesTheGameManager()
+    {
+        PlayerRun lRun = new PlayerRun();
+        Journey.SeedReturningPlayer(lRun, 0);
+        Commands lCommands = lRun.InProcess();
+        foreach (string l in Journey.ToLevel) { lCommands.Run(l); }
+        PlayHandler lPlay = Object.FindObjectOfType<PlayHandler>();
+        lPlay.StartCoroutine((System.Collections.IEnumerator)typeof(PlayHandler).GetMethod("EnqueueSceneSwitchDelayed",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(lPlay, new object[] { "Tower", 0.5f }));
+        lCommands.Run("wait 1");
+        Assert.Equal("Tower", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
     public void RemovedHandlerNoLongerRuns()
     {
         FreshEventBus();

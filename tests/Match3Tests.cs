@@ -175,6 +175,8 @@ public class Match3Tests
         var (lRefilled, _) = s.Board();
         Assert.Equal(150, lRefilled.Count);
         Assert.Empty(Matched(lRefilled));
+        // The score label ends on the score, which is made of hundreds (100 a rune, times the multiplier).
+        Assert.Equal(0, int.Parse(s.Text(s.Send("wait 1", "show"), "TextScoreNo")) % 100);
         NoErrors(s);
     }
 
@@ -222,6 +224,25 @@ public class Match3Tests
         Assert.Matches(@"(?m)text ""TUT_Trident""$", s.Output);
         s.Send("wait 8");
         Assert.True(s.Save.GetProperty("mTridentHelpCheck").GetBoolean());
+        NoErrors(s);
+    }
+
+    [Fact]
+    public void StartHelpsDoneButtonEndsItTheTipsThatWaitedFollowAndSkipHelpSkipsThem()
+    {
+        using Session s = new Session(0);
+        Assert.Contains("HelpDoneButton", s.Send("show"));
+        string lShow = s.Send("click HelpDoneButton", "wait 1", "show");
+        Assert.DoesNotContain("Panel_HelpBG", lShow);
+        Assert.Contains("text \"TUT_MakeAMatch\"", lShow);
+        Assert.True(s.Save.GetProperty("mStartHelpFinished").GetBoolean());
+        Assert.Contains("text \"TUT_ClearAllTiles\"", s.WaitFor("text \"TUT_ClearAllTiles\"", 30));
+        Assert.Contains("text \"TUT_Trident\"", s.WaitFor("text \"TUT_Trident\"", 30));
+        lShow = s.Send("click PowTutPanels/SkipHelp", "wait 2", "show");
+        Assert.DoesNotContain("TUT_Trident", lShow);
+        JsonElement lSave = s.Save;
+        Assert.All(new[] { "mTridentHelpCheck", "mHelpIsSkipped" }, f => Assert.True(lSave.GetProperty(f).GetBoolean(), f));
+        Assert.Equal(1, lSave.GetProperty("mWinningCondFlipSquaresCount").GetInt32());
         NoErrors(s);
     }
 
@@ -294,7 +315,9 @@ public class Match3Tests
         Assert.NotEqual("30", s.Text(lShow, "TextMovesLeftNo"));
         lShow = s.Send("click ButtonMenu", "wait 1", "click ButtonOptions", "wait 1", "show");
         Assert.Contains("OptionsDone", lShow);
-        s.Send("click OptionsDone", "wait 1", "click ButtonStopPlaying", "wait 2");
+        // Done in a round leaves the round as it was.
+        Assert.Equal(s.Text(lShow, "TextMovesLeftNo"), s.Text(s.Send("click OptionsDone", "wait 1", "click ButtonResume", "wait 1", "show"), "TextMovesLeftNo"));
+        s.Send("click ButtonMenu", "wait 1", "click ButtonStopPlaying", "wait 2");
         Assert.Equal("Tower", LastScene(s.Output));
         NoErrors(s);
     }

@@ -126,6 +126,20 @@ public class MiniGameTests
     }
 
     [Fact]
+    public void OptionsDoneInAMiniGameReplayedFromTheTowerKeepsTheRoundGoing()
+    {
+        PlayerRun lRun = new PlayerRun();
+        Journey.SeedReturningPlayer(lRun, 5, 0, 1, s => { HelpSeen(s); PlayerStatsToSave l = s.mPlayerStats; l.mCountLevelsCompleted = 3; s.mPlayerStats = l; });
+        lRun.Run(null, Journey.Concat(Journey.ToTower, "click ButtonReplay", "wait 0.5", "click LevelButton2", "wait 6", "click ButtonMenu", "wait 1",
+            "click ButtonOptions", "wait 1", "click OptionsDone", "wait 1", "click ButtonResume", "wait 3", "show"));
+        mLog.WriteLine(lRun.Output);
+        string lShow = Shows(lRun).Last();
+        Assert.Null(Line(lShow, "MainDialog"));
+        Assert.Contains("\"04: 5", Line(lShow, "TextMovesLeftNo"));
+        Assert.DoesNotContain("command failed", lRun.Output);
+    }
+
+    [Fact]
     public void AnEditorTestRunOfAMiniGameGoesBackToTheEditor()
     {
         PlayerRun lRun = new PlayerRun();

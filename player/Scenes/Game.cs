@@ -420,7 +420,10 @@ public static partial class Scenes
             return lGo;
         }
 
-        /// <summary>The objects TutorialScript looks up when "Game" starts: the winning-condition panel and "TutorialUIElements".</summary>
+        /// <summary>
+        /// The objects TutorialScript looks up when "Game" starts: the winning-condition panel and "TutorialUIElements", whose
+        /// start help (hidden until a level shows it) has the done button that ends it; each tip's SkipHelp toggle skips all help.
+        /// </summary>
         internal static void Tutorial(Transform pCanvas)
         {
             TutorialPanel("WinningCondHelpPanel", pCanvas);
@@ -432,7 +435,10 @@ public static partial class Scenes
             Build.Go("IndicatorGlow", lIndicator.transform).AddComponent<SpriteRenderer>();
             TutorialPanel("TutorialPanels", lT);
             TutorialPanel("PowTutPanels", lT);
-            ImageChild("Panel_HelpBG", lT).AddComponent<CanvasGroup>();
+            GameObject lHelpBg = ImageChild("Panel_HelpBG", lT);
+            lHelpBg.AddComponent<CanvasGroup>();
+            Build.Button("HelpDoneButton", lHelpBg.transform, TutorialScript.FinishStartHelp, 0f, -400f);
+            lHelpBg.SetActive(false);
         }
 
         internal static void TutorialPanel(string pName, Transform pParent)
@@ -443,6 +449,7 @@ public static partial class Scenes
             lPanel.TextTitle = Build.Text("Title", lGo.transform, "", 0f, 60f);
             lPanel.TextDescription = Build.Text("Description", lGo.transform, "", 0f, 0f);
             lPanel.SkipHelpToggle = Build.Ui("SkipHelp", lGo.transform, 0f, -70f, 40f, 40f).AddComponent<Toggle>();
+            lPanel.SkipHelpToggle.onValueChanged.AddListener(pOn => lPanel.SkipAllHelpToggle());
         }
     }
 }
