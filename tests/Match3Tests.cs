@@ -265,6 +265,9 @@ public class Match3Tests
         JsonElement lStats = lSave.GetProperty("mPlayerStats");
         Assert.True(lStats.GetProperty("mLevelStats")[0].GetProperty("mStars").GetInt32() >= 1);
         Assert.True(lStats.GetProperty("mTrophies")[0].GetBoolean());
+        // The level's runes pay for a first repair (TowerRepairInfo: 10 gold, 5 iron, 10 wood, 5 stone).
+        int[] lFirstRepair = { 10, 5, 10, 5 };
+        Assert.All(Enumerable.Range(0, 4), i => Assert.True(lSave.GetProperty("mResources")[i].GetInt32() >= lFirstRepair[i], "resource " + i));
         s.Send("click WinButtonOK", "wait 15");
         Assert.Equal("Tower", LastScene(s.Output));
         NoErrors(s);

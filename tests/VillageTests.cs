@@ -91,14 +91,4 @@ public class VillageTests
         Assert.Contains("WoodCountText (1160, 1030): text \"2\"", lOut);
         Assert.Contains("StoneCountText (1310, 1030): text \"100\"", lOut);
     }
-
-    [Fact]
-    public void FirstLevelStartedFromTheVillageDealsTheStoneAndIronRunesOfTheFirstRepairs()
-    {
-        // Runes 17-19 give stone and 20-22 iron on a win (PlayStatsManagerIc._CopyStatsToSaveGameOnWin).
-        PlayerRun lRun = Seeded(0, 1).Run("Village", "wait 2", "click Play", "wait 1", "click Start", "wait 6", "show");
-        Assert.Equal("Game", lRun.LastScene);
-        Assert.Matches(@"RuneBase \([^)]*\): sprite Rune17_0", lRun.Output);
-        Assert.Matches(@"RuneBase \([^)]*\): sprite Rune20_0", lRun.Output);
-    }
 }
