@@ -90,9 +90,9 @@ public class LevelDataSpawner : MonoBehaviour
 
     private void Update()
     {      
-        // Only winning conditions 1 and 3 use per-rune target numbers, so the panel follows the
-        // dropdown every frame.
-        if(WinningConditionsDropdown.value == 1 || WinningConditionsDropdown.value == 3)
+        // Winning conditions 1 and 3 use per-rune target numbers and 2 the target score in the first
+        // field, so the panel follows the dropdown every frame.
+        if(WinningConditionsDropdown.value == 1 || WinningConditionsDropdown.value == 2 || WinningConditionsDropdown.value == 3)
         {
             WinningRunesNumPanel.SetActive(true);
         }

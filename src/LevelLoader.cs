@@ -488,13 +488,16 @@ public class LevelLoader : MonoBehaviour
   }
 
   /// <summary>
-  /// Winning runes are cleared for every winning condition, not only for clear and score.
+  /// The winning runes are the runes picked in the palette, in palette order, each with the count
+  /// typed in the field of the same position; a rune whose field is empty is no goal. A score goal
+  /// keeps only the target typed in the first field.
   /// </summary>
   void GetWinningRunesData()
   {
 
     List<int> aWinningRunes = new List<int>();
     List<int> aWinningRunesNumber = new List<int>();
+    int[] aSelectedRunes = GameEditorUIHandler.GetRunesSelectedIx();
 
     // Clear condition doesn't need runes!
     if (mCurLevelData.mWinningCond == GameWinningCondition.CLEAR_ALL_TILES ||
@@ -502,11 +505,23 @@ public class LevelLoader : MonoBehaviour
     {
       mCurLevelData.mWinningRunes = null;
       mCurLevelData.mWinningRuneNumber = null;
+
+      if (mCurLevelData.mWinningCond == GameWinningCondition.REACH_SCORE && string.IsNullOrEmpty(WinningRunesNum[0].text) == false)
+        mCurLevelData.mWinningRuneNumber = new int[] { System.Convert.ToInt32(WinningRunesNum[0].text) };
       return;
     }
 
-    mCurLevelData.mWinningRunes = null;
-    mCurLevelData.mWinningRuneNumber = null;
+    for (int i = 0; i < aSelectedRunes.Length && i < WinningRunesNum.Length; i++)
+    {
+      if (string.IsNullOrEmpty(WinningRunesNum[i].text) == false)
+      {
+        aWinningRunes.Add(aSelectedRunes[i]);
+        aWinningRunesNumber.Add(System.Convert.ToInt32(WinningRunesNum[i].text));
+      }
+    }
+
+    mCurLevelData.mWinningRunes = aWinningRunes.ToArray();
+    mCurLevelData.mWinningRuneNumber = aWinningRunesNumber.ToArray();
   }
 
   /// <summary>
@@ -646,8 +661,6 @@ public class LevelLoader : MonoBehaviour
   /// </summary>
   public void PushLevelDataToEditorUI(LevelData pLevelData)
   {
-    PushLevelDataToWinningRunes(pLevelData);
-
     GameEditorUIHandler.ResetButtonRunes();
     GameEditorUIHandler.ResetButtonRuneModifiers();
 
@@ -656,6 +669,7 @@ public class LevelLoader : MonoBehaviour
     GameEditorUIHandler.SetRuneSpawnData(-1.0f, -1, 0);
 
     PushLevelDataToRunes(pLevelData);
+    PushLevelDataToWinningRunes(pLevelData);
 
     // Set up the dropdowns
     //    0 = Match3
@@ -722,8 +736,31 @@ public class LevelLoader : MonoBehaviour
     LevelDataSpawner.LoadSquareGrid(pLevelData);
   }
 
+  /// <summary>
+  /// Fills the fields as GetWinningRunesData reads them, so it runs after the palette is set: a
+  /// score goal's target in the first field, else each picked rune's count in the field of its
+  /// palette position, empty where the rune is no goal.
+  /// </summary>
   void PushLevelDataToWinningRunes(LevelData pLevelData)
   {
+    int[] aSelectedRunes = GameEditorUIHandler.GetRunesSelectedIx();
+
+    for (int i = 0; i < WinningRunesNum.Length; i++)
+    {
+      int aIx = -1;
+
+      if (pLevelData.mWinningCond == GameWinningCondition.REACH_SCORE)
+      {
+        aIx = i == 0 ? 0 : -1;
+      }
+      else if (pLevelData.mWinningRunes != null && i < aSelectedRunes.Length)
+      {
+        aIx = System.Array.IndexOf(pLevelData.mWinningRunes, aSelectedRunes[i]);
+      }
+
+      bool aHasGoal = aIx >= 0 && pLevelData.mWinningRuneNumber != null && aIx < pLevelData.mWinningRuneNumber.Length;
+      WinningRunesNum[i].text = aHasGoal ? pLevelData.mWinningRuneNumber[aIx].ToString() : string.Empty;
+    }
   }
 
   /// <summary>

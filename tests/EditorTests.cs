@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -181,6 +183,65 @@ public class EditorTests
             Assert.Equal((int)GameWinningCondition.NONE, lPrefs.GetProperty("EditorWinningCond").GetInt32());
             Assert.Equal((int)GameLoseCondition.TIMED, lPrefs.GetProperty("EditorLosingCond").GetInt32());
             Assert.Equal("EditorPlayTest", lRun.Json("PlayerProfiles.json").GetProperty("mCurrentProfile").GetString());
+        }
+        finally { File.Delete(FileOf(lName)); }
+    }
+
+    [Fact]
+    public void WinningRunesAndTargetScoreAreSavedAndFillTheFieldsAgain()
+    {
+        string lName = NewName();
+        try
+        {
+            // Runes 11, 12 and 13 picked, 12's field left empty (no goal); level 1 asks for a score of 5000.
+            PlayerRun lRun = Run(new PlayerRun(), "wait 0.2", "click ButtonAddLevel", "click ButtonAddLevel", "choose WinningConditionsDropdown 1",
+                "click ButtonRunesPalette", "click Rune_11", "click Rune_12", "click Rune_13", "type WinningRunesNum0 15", "type WinningRunesNum2 20",
+                "click ButtonNextLevel", "choose WinningConditionsDropdown 2", "type WinningRunesNum0 5000", "type LevelDataFileName " + lName, "click ButtonSave");
+            JsonElement lLevels = JsonDocument.Parse(File.ReadAllText(FileOf(lName))).RootElement.GetProperty("mLevels0");
+            Assert.Equal(new float[] { 11, 13 }, Floats(lLevels[0], "mWinningRunes"));
+            Assert.Equal(new float[] { 15, 20 }, Floats(lLevels[0], "mWinningRuneNumber"));
+            Assert.Equal(new float[] { 5000 }, Floats(lLevels[1], "mWinningRuneNumber"));
+            // Loaded, then the next level: each fills the fields, which show for the score too.
+            string lShown = Run(lRun, "wait 0.2", "click ButtonLoad", "wait 0.2", "show", "click ButtonNextLevel", "wait 0.2", "show").Output;
+            Assert.Equal(new[] { "15", "", "20", "", "5000", "", "", "" },
+                Regex.Matches(lShown, "WinningRunesNum\\d .*input \"(.*)\"").Select(m => m.Groups[1].Value));
+        }
+        finally { File.Delete(FileOf(lName)); }
+    }
+
+    /// <summary>
+    /// A 3x3 board of runes 11 and 12 (spawners on top), swept swap by swap; with no way to lose, only the goal's win
+    /// ends the game, which goes back to the editor (the sweep's later swaps then find no board). The HUD shows the
+    /// goals' runes (pRunes) while the level runs.
+    /// </summary>
+    [Theory]
+    [InlineData(1, "Rune11_0 Rune12_0", "type WinningRunesNum0 3", "type WinningRunesNum1 3")]
+    [InlineData(2, "", "type WinningRunesNum0 300")]
+    [InlineData(3, "Rune12_0", "type WinningRunesNum1 3")]
+    public void EachGoalPlayedFromTheEditorIsWonAndGoesBack(int pCondition, string pRunes, params string[] pGoal)
+    {
+        string lName = NewName();
+        List<string> lLines = new List<string> { "wait 0.2", "click ButtonAddLevel", "choose WinningConditionsDropdown " + pCondition,
+            "choose LosingConditionsDropdown 2", "click Square_CLEARED" };
+        for (int i = 0; i < 9; i++)
+        {
+            if (i == 6) { lLines.Add("click SquareModifierD"); }
+            lLines.Add($"drag Sqr_(9,9) Sqr_({2 + i % 3},{4 - i / 3})");
+        }
+        lLines.AddRange(new[] { "click ButtonRunesPalette", "click Rune_11", "click Rune_12" }.Concat(pGoal));
+        lLines.AddRange(new[] { "type LevelDataFileName " + lName, "click ButtonPlay", "wait 6", "show" });
+        for (int i = 0; i < 6 * 9; i++)
+        {
+            int x = 2 + i % 3, y = 2 + i / 3 % 3;
+            lLines.AddRange(new[] { $"drag Square_{y}_{x} Square_{y}_{Math.Min(x + 1, 4)}", "wait 0.8", $"drag Square_{y}_{x} Square_{Math.Min(y + 1, 4)}_{x}", "wait 0.8" });
+        }
+        try
+        {
+            PlayerRun lRun = new PlayerRun().Run("GameEditor", lLines.ToArray());
+            Assert.DoesNotContain("Exception", lRun.Output);
+            Assert.Equal(pRunes, string.Join(" ", Regex.Matches(lRun.Output, "ImgResource\\d .*image (Rune\\d+_0)").Select(m => m.Groups[1].Value)));
+            Assert.Equal(new[] { "GameEditor", "Logo", "Game", "Game", "GameEditor" },
+                lRun.Output.Split('\n').Where(l => l.StartsWith("scene: ")).Select(l => l.Substring(7).Trim()).Take(5));
         }
         finally { File.Delete(FileOf(lName)); }
     }

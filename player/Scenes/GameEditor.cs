@@ -128,6 +128,9 @@ public static partial class Scenes
         lSpawn.DefaultSquareSprite = Build.Blank("DefaultSquare");
         lSpawn.WinningConditionsDropdown = lLoader.WinningConditionsDropdown;
         lSpawn.WinningRunesNumPanel = Build.Ui("WinningRunesNumPanel", lTop, 0, -300, 300, 50);
+        // One field for each of the HUD's four goal panels: LevelLoader reads them, the spawner knows them by its own name.
+        lLoader.WinningRunesNum = lSpawn.WinningRuneNumbers = new InputField[4];
+        for (int i = 0; i < 4; i++) { lLoader.WinningRunesNum[i] = Build.Ui("WinningRunesNum" + i, lSpawn.WinningRunesNumPanel.transform, -113 + 75 * i, 0, 70, 40).AddComponent<InputField>(); }
         lSpawn.LevelBGDropdown = lLoader.LevelBGDropdown;
         lSpawn.BorderDropdown = lLoader.BorderDropdown;
         lSpawn.SquareUnlockCount = EditorField("SquareUnlockCount", lTop, -350);
