@@ -497,7 +497,6 @@ public class LevelLoader : MonoBehaviour
 
     List<int> aWinningRunes = new List<int>();
     List<int> aWinningRunesNumber = new List<int>();
-    int[] aSelectedRunes = GameEditorUIHandler.GetRunesSelectedIx();
 
     // Clear condition doesn't need runes!
     if (mCurLevelData.mWinningCond == GameWinningCondition.CLEAR_ALL_TILES ||
@@ -511,6 +510,7 @@ public class LevelLoader : MonoBehaviour
       return;
     }
 
+    int[] aSelectedRunes = GameEditorUIHandler.GetRunesSelectedIx();
     for (int i = 0; i < aSelectedRunes.Length && i < WinningRunesNum.Length; i++)
     {
       if (string.IsNullOrEmpty(WinningRunesNum[i].text) == false)
