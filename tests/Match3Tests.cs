@@ -153,6 +153,24 @@ public class Match3Tests
         Assert.DoesNotContain(pS.Output.Split('\n'), l => Exceptions.Any(l.StartsWith));
     }
 
+    /// <summary>
+    /// The tip titled pTitle stands 96 px plus its half width (400) to the pSide (1 right, -1 left) of the object pTarget, its
+    /// title 60 px above that object's middle; both are on the 1920 x 1080 screen. The camera shows world point (x, y) at
+    /// pixel (x, y), as the canvas does, so `show` gives both in screen pixels. Gives back the title's x.
+    /// </summary>
+    static float TipBeside(string pShow, string pTitle, string pTarget, int pSide)
+    {
+        Match lTip = Regex.Match(pShow, @"^  Title \((\S+), (\S+)\): text """ + pTitle + @"""$", RegexOptions.Multiline);
+        Match lAt = Regex.Match(pShow, "^  " + pTarget + @" \((\S+), (\S+)\):", RegexOptions.Multiline);
+        float lX = float.Parse(lTip.Groups[1].Value), lY = float.Parse(lTip.Groups[2].Value);
+        float lAtX = float.Parse(lAt.Groups[1].Value), lAtY = float.Parse(lAt.Groups[2].Value);
+        Assert.Equal(lAtX + pSide * 496f, lX, 1f);
+        Assert.Equal(lAtY + 60f, lY, 1f);
+        Assert.All(new[] { lAtX, lX }, x => Assert.InRange(x, 0f, 1920f));
+        Assert.All(new[] { lAtY, lY }, y => Assert.InRange(y, 0f, 1080f));
+        return lX;
+    }
+
     [Fact]
     public void BoardFillsAndASwapOnClearedSquaresMatchesScoresAndRefills()
     {
@@ -234,10 +252,11 @@ public class Match3Tests
         Assert.Contains("HelpDoneButton", s.Send("show"));
         string lShow = s.Send("click HelpDoneButton", "wait 1", "show");
         Assert.DoesNotContain("Panel_HelpBG", lShow);
-        Assert.Contains("text \"TUT_MakeAMatch\"", lShow);
+        TipBeside(lShow, "TUT_MakeAMatch", "HintMatch", 1);
         Assert.True(s.Save.GetProperty("mStartHelpFinished").GetBoolean());
         Assert.Contains("text \"TUT_ClearAllTiles\"", s.WaitFor("text \"TUT_ClearAllTiles\"", 30));
-        Assert.Contains("text \"TUT_Trident\"", s.WaitFor("text \"TUT_Trident\"", 30));
+        // The power tip, opening to the button's left, is whole on screen.
+        Assert.InRange(TipBeside(s.WaitFor("text \"TUT_Trident\"", 30), "TUT_Trident", "SpritePowerTridentBase", -1), 400f, 1520f);
         lShow = s.Send("click PowTutPanels/SkipHelp", "wait 2", "show");
         Assert.DoesNotContain("TUT_Trident", lShow);
         JsonElement lSave = s.Save;

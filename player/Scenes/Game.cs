@@ -9,17 +9,23 @@ public static partial class Scenes
     /// "Game", the match-3 level: the board with its square, rune and border prefabs and pools, the rune spawner under
     /// the board, swap-and-match, effects, input, play and stats handlers, the hint, the visual effects and their
     /// prefabs, the power buttons, the HUD with its in-game menu, the win and lose dialogs, the tutorial's named
-    /// objects and the main camera.
+    /// objects, the level's background and the main camera.
     /// </summary>
     static void Game()
     {
         Persistent();
         Build.Go("PlayerSfxMusic").AddComponent<PlayerSfxMusic>();
+        // The camera looks at the canvas's middle, one world unit a pixel: the board, the power buttons and the canvas
+        // share one space, so a tip placed at a rune's or a button's world point stands beside it on screen.
         Camera lCam = Build.MainCamera();
+        lCam.transform.position = new Vector3(960f, 540f, -10f);
         lCam.gameObject.AddComponent<ScreenShakeCamIc>().MainCam = lCam;
         Canvas lCanvas = Build.Canvas();
         PanelFadeToBlack lFader = Fader(lCanvas.transform, "LevelFader");
 
+        GameObject lBackground = Build.Go("Background", null, 960f, 540f);
+        lBackground.AddComponent<SpriteRenderer>();
+        lBackground.AddComponent<BackgroundLoader>();
         BoardManager lBoard = GameParts.GameBoard();
         Transform lBoardParent = lBoard.BoardParent.transform;
         RuneSpawner lSpawner = Build.Go("RuneSpawner", lBoardParent).AddComponent<RuneSpawner>();
@@ -98,9 +104,9 @@ public static partial class Scenes
             lBoard.mSpriteLoader = lLoader;
             lBoard.SquareParticleSystems = new GameObject[4];
             lBoard.BoardParent = Build.Go("Board");
-            lBoard.PosBoardStart = new Vector3(0f, -1000f, 0f);
-            lBoard.PosBoardEnd = new Vector3(0f, -40f, 0f);
-            lBoard.PosBoardEndAtEnd = new Vector3(0f, 1200f, 0f);
+            lBoard.PosBoardStart = new Vector3(960f, -460f, 0f);
+            lBoard.PosBoardEnd = new Vector3(960f, 500f, 0f);
+            lBoard.PosBoardEndAtEnd = new Vector3(960f, 1740f, 0f);
             lBoard.TimeBoardSlideIn = 0.8f;
             lBoard.TimeBoardSlideDelay = 0.2f;
             lBoard.GameObjSquareSelected = Build.Go("SquareSelected", lBoard.BoardParent.transform);
@@ -229,10 +235,13 @@ public static partial class Scenes
             return lGo;
         }
 
-        /// <summary>RunePowersDisplay: the base, then the trident and shuffle buttons (world sprites the mouse is tested against).</summary>
+        /// <summary>
+        /// RunePowersDisplay: the base, then the trident and shuffle buttons (world sprites the mouse is tested against), at
+        /// the screen's right, so that a power tip opening to a button's left is on screen.
+        /// </summary>
         internal static RunePowersDisplay Powers()
         {
-            GameObject lGo = Build.Go("RunePowers", null, -800f, -200f);
+            GameObject lGo = Build.Go("RunePowers", null, 1760f, 340f);
             RunePowersDisplay lDisplay = lGo.AddComponent<RunePowersDisplay>();
             GameObject lBase = Build.Go("PowersBase", lGo.transform);
             Build.SpriteOn(lBase, "PowersBase");
