@@ -103,11 +103,12 @@ public static class Build
         return lGo.AddComponent<Canvas>();
     }
 
-    public static Camera MainCamera()
+    /// <summary>The scene's main camera, looking at world point (pX, pY) from z = -10.</summary>
+    public static Camera MainCamera(float pX = 0f, float pY = 0f)
     {
         GameObject lGo = Go("Main Camera");
         lGo.tag = "MainCamera";
-        lGo.transform.position = new Vector3(0f, 0f, -10f);
+        lGo.transform.position = new Vector3(pX, pY, -10f);
         return lGo.AddComponent<Camera>();
     }
 }

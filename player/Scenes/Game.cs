@@ -17,8 +17,7 @@ public static partial class Scenes
         Build.Go("PlayerSfxMusic").AddComponent<PlayerSfxMusic>();
         // The camera looks at the canvas's middle, one world unit a pixel: the board, the power buttons and the canvas
         // share one space, so a tip placed at a rune's or a button's world point stands beside it on screen.
-        Camera lCam = Build.MainCamera();
-        lCam.transform.position = new Vector3(960f, 540f, -10f);
+        Camera lCam = Build.MainCamera(960f, 540f);
         lCam.gameObject.AddComponent<ScreenShakeCamIc>().MainCam = lCam;
         Canvas lCanvas = Build.Canvas();
         PanelFadeToBlack lFader = Fader(lCanvas.transform, "LevelFader");

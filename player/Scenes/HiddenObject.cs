@@ -16,7 +16,7 @@ public static partial class Scenes
     {
         // The camera looks at the canvas's middle, one world unit a pixel: the scene's objects and the canvas share one
         // space, so a list entry's world point is where the found object flies to.
-        Build.MainCamera().transform.position = new Vector3(960f, 540f, -10f);
+        Build.MainCamera(960f, 540f);
         Persistent();
 
         HOGHandler lHog = Build.Go("HOGHandler").AddComponent<HOGHandler>();
