@@ -60,8 +60,9 @@ public class Match3Tests
         }
 
         /// <summary>
-        /// Waits until every playable square holds a rune, no match stands and nothing changes for half a second; gives
-        /// back runes and square types by (y, x).
+        /// Waits until every playable square holds a rune, no match stands and nothing changes for half a second (a
+        /// minute at most: level 6's three colours can cascade for over 20 seconds after a shuffle); gives back runes and
+        /// square types by (y, x).
         /// </summary>
         public (Dictionary<(int, int), int> Runes, Dictionary<(int, int), string> Types) Board()
         {
@@ -80,7 +81,7 @@ public class Match3Tests
                     if (lSquares.TryGetValue(m.Groups[1].Value, out var s)) { lRunes[(s.Item1, s.Item2)] = int.Parse(m.Groups[2].Value); }
                 }
                 var lTypes = lSquares.Values.ToDictionary(s => (s.Item1, s.Item2), s => s.Item3);
-                if ((lRunes.Count == lTypes.Values.Count(Holds) && Matched(lRunes).Count == 0 && lWas != null && lWas.SequenceEqual(lRunes)) || i == 20) { return (lRunes, lTypes); }
+                if ((lRunes.Count == lTypes.Values.Count(Holds) && Matched(lRunes).Count == 0 && lWas != null && lWas.SequenceEqual(lRunes)) || i == 120) { return (lRunes, lTypes); }
                 lWas = lRunes;
                 Send("wait 0.5");
             }
@@ -273,7 +274,10 @@ public class Match3Tests
         {
             var (lRunes, lTypes) = s.Board();
             if (!lTypes.ContainsValue("COVERED")) { break; }
-            var lBest = Swaps(lRunes).OrderByDescending(w => w.Cells.Count(c => lTypes[c] == "COVERED")).ThenByDescending(w => w.Cells.Count).First();
+            // The swap that matches the most covered squares, else one that matches under one (a new rune falls onto it).
+            var lCovered = lTypes.Where(t => t.Value == "COVERED").Select(t => t.Key).ToList();
+            var lBest = Swaps(lRunes).OrderByDescending(w => w.Cells.Count(c => lTypes[c] == "COVERED"))
+                .ThenByDescending(w => w.Cells.Count(c => lCovered.Any(k => k.Item2 == c.Item2 && k.Item1 < c.Item1))).ThenByDescending(w => w.Cells.Count).First();
             s.Swap(lBest.A, lBest.B, 0.5f);
         }
         string lShow = s.WaitFor(@"WinMainDialog \([^)]*\): image WinDialog$", 20);
