@@ -273,10 +273,10 @@ public class Match3Tests
         for (int i = 0; i < 20; i++)
         {
             var (lRunes, lTypes) = s.Board();
-            if (!lTypes.ContainsValue("COVERED")) { break; }
-            // The swap that matches the most covered squares, else one that matches under one (a new rune falls onto it).
             var lCovered = lTypes.Where(t => t.Value == "COVERED").Select(t => t.Key).ToList();
-            var lBest = Swaps(lRunes).OrderByDescending(w => w.Cells.Count(c => lTypes[c] == "COVERED"))
+            if (lCovered.Count == 0) { break; }
+            // The swap that matches the most covered squares, else one that matches under one (a new rune falls onto it).
+            var lBest = Swaps(lRunes).OrderByDescending(w => w.Cells.Count(lCovered.Contains))
                 .ThenByDescending(w => w.Cells.Count(c => lCovered.Any(k => k.Item2 == c.Item2 && k.Item1 < c.Item1))).ThenByDescending(w => w.Cells.Count).First();
             s.Swap(lBest.A, lBest.B, 0.5f);
         }
