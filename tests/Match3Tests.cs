@@ -254,6 +254,11 @@ public class Match3Tests
         string lShow = s.Send("click HelpDoneButton", "wait 1", "show");
         Assert.DoesNotContain("Panel_HelpBG", lShow);
         TipBeside(lShow, "TUT_MakeAMatch", "HintMatch", 1);
+        // Taken for a square in column 16 (the shipped levels' rightmost), that 800 px panel ends on screen; the board's
+        // columns 1..17, its border among them, stand on it too.
+        Func<int, float> lColumnX = c => float.Parse(Regex.Match(lShow, $@"(?m)^  Square_\d+_{c} \((\S+),").Groups[1].Value);
+        Assert.InRange(lColumnX(16) + 496f + 400f, 0f, 1920f);
+        Assert.True(lColumnX(1) - 32f >= 0f && lColumnX(17) + 32f <= 1920f);
         Assert.True(s.Save.GetProperty("mStartHelpFinished").GetBoolean());
         Assert.Contains("text \"TUT_ClearAllTiles\"", s.WaitFor("text \"TUT_ClearAllTiles\"", 30));
         // The power tip, opening to the button's left, is whole on screen.

@@ -103,9 +103,11 @@ public static partial class Scenes
             lBoard.mSpriteLoader = lLoader;
             lBoard.SquareParticleSystems = new GameObject[4];
             lBoard.BoardParent = Build.Go("Board");
-            lBoard.PosBoardStart = new Vector3(960f, -460f, 0f);
-            lBoard.PosBoardEnd = new Vector3(960f, 500f, 0f);
-            lBoard.PosBoardEndAtEnd = new Vector3(960f, 1740f, 0f);
+            // Left of the middle: columns 1..17 stand at x 56..1080, so a tip opening 96 px right of a rune in the shipped
+            // levels' rightmost column (16, x 1016) ends, 800 px on, within the 1920 px screen.
+            lBoard.PosBoardStart = new Vector3(600f, -460f, 0f);
+            lBoard.PosBoardEnd = new Vector3(600f, 500f, 0f);
+            lBoard.PosBoardEndAtEnd = new Vector3(600f, 1740f, 0f);
             lBoard.TimeBoardSlideIn = 0.8f;
             lBoard.TimeBoardSlideDelay = 0.2f;
             lBoard.GameObjSquareSelected = Build.Go("SquareSelected", lBoard.BoardParent.transform);
