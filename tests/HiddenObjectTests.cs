@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -73,12 +74,15 @@ public class HiddenObjectTests
     {
         PlayerRun lRun = new PlayerRun();
         Journey.SeedReturningPlayer(lRun, 1);
-        Commands lCommands = lRun.InProcess();
-        foreach (string lLine in Journey.Concat(Journey.ToLevel, "click Lantern", "wait 2.15")) { lCommands.Run(lLine); }
-        string Ui(string pName) => ((Vector2)Commands.Find(pName).transform.position).ToString();
-        string Drawn(string pName) => ((Vector2)Camera.main.WorldToScreenPoint(Commands.Find(pName).transform.position)).ToString();
+        StringWriter lOut = new StringWriter();
+        Commands lCommands = lRun.InProcess(lOut);
+        foreach (string lLine in Journey.Concat(Journey.ToLevel, "click Lantern", "wait 2.15", "show")) { lCommands.Run(lLine); }
+        Vector2 Ui(string pName) => Commands.Find(pName).transform.position;
+        Vector2 Drawn(string pName) => Camera.main.WorldToScreenPoint(Commands.Find(pName).transform.position);
         Assert.Equal(Ui("HOGText(Clone)#0"), Drawn("LanternFound"));
-        Assert.Equal(Ui("HOGListPanel"), Drawn("Indicator"));
+        // The down arrow stands above the list, pushed off by its own 64-pixel height.
+        Assert.Equal(Ui("HOGListPanel") + new Vector2(0f, 64f), Drawn("Indicator"));
+        Assert.Contains("Indicator (960, 128): sprite DownArrow", lOut.ToString());
     }
 
     [Fact]

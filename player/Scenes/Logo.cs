@@ -53,7 +53,12 @@ public static partial class Scenes
         lLog.DisplayLevel = GenLog.LogType.Warning;
         Build.Go("LocalizationSettings").AddComponent<LocalizationSettings>();
         Build.Go("DialogSpawner").AddComponent<DialogSpawner>();
-        Build.Go("TutorialScript").AddComponent<TutorialScript>();
+        TutorialScript lTutorial = Build.Go("TutorialScript").AddComponent<TutorialScript>();
+        lTutorial.CircleIndicator = Build.Blank("CircleIndicator");
+        lTutorial.LeftArrow = Build.Blank("LeftArrow");
+        lTutorial.UpArrow = Build.Blank("UpArrow");
+        lTutorial.RightArrow = Build.Blank("RightArrow");
+        lTutorial.DownArrow = Build.Blank("DownArrow");
         Audio();
         SfxMusicHelper();
         Achievements();
