@@ -209,6 +209,31 @@ public class EditorTests
         finally { File.Delete(FileOf(lName)); }
     }
 
+    /// <summary>A new level with no way to lose and a 3x3 board of cleared squares at (2..4, 2..4), spawners on its top row.</summary>
+    static List<string> SmallBoard(int pCondition)
+    {
+        List<string> lLines = new List<string> { "wait 0.2", "click ButtonAddLevel", "choose WinningConditionsDropdown " + pCondition,
+            "choose LosingConditionsDropdown 2", "click Square_CLEARED" };
+        for (int i = 0; i < 9; i++)
+        {
+            if (i == 6) { lLines.Add("click SquareModifierD"); }
+            lLines.Add($"drag Sqr_(9,9) Sqr_({2 + i % 3},{4 - i / 3})");
+        }
+        return lLines;
+    }
+
+    /// <summary>pLines, then the level saved as pName and played, shown, and the small board swept for pRounds swap pairs.</summary>
+    static string[] PlayedAndSwept(List<string> pLines, string pName, int pRounds)
+    {
+        pLines.AddRange(new[] { "type LevelDataFileName " + pName, "click ButtonPlay", "wait 6", "show" });
+        for (int i = 0; i < pRounds; i++)
+        {
+            int x = 2 + i % 3, y = 2 + i / 3 % 3;
+            pLines.AddRange(new[] { $"drag Square_{y}_{x} Square_{y}_{Math.Min(x + 1, 4)}", "wait 0.8", $"drag Square_{y}_{x} Square_{Math.Min(y + 1, 4)}_{x}", "wait 0.8" });
+        }
+        return pLines.ToArray();
+    }
+
     /// <summary>
     /// A 3x3 board of runes 11 and 12 (spawners on top), swept swap by swap; with no way to lose, only the goal's win
     /// ends the game, which goes back to the editor (the sweep's later swaps then find no board). The HUD shows the
@@ -221,27 +246,39 @@ public class EditorTests
     public void EachGoalPlayedFromTheEditorIsWonAndGoesBack(int pCondition, string pRunes, params string[] pGoal)
     {
         string lName = NewName();
-        List<string> lLines = new List<string> { "wait 0.2", "click ButtonAddLevel", "choose WinningConditionsDropdown " + pCondition,
-            "choose LosingConditionsDropdown 2", "click Square_CLEARED" };
-        for (int i = 0; i < 9; i++)
-        {
-            if (i == 6) { lLines.Add("click SquareModifierD"); }
-            lLines.Add($"drag Sqr_(9,9) Sqr_({2 + i % 3},{4 - i / 3})");
-        }
+        List<string> lLines = SmallBoard(pCondition);
         lLines.AddRange(new[] { "click ButtonRunesPalette", "click Rune_11", "click Rune_12" }.Concat(pGoal));
-        lLines.AddRange(new[] { "type LevelDataFileName " + lName, "click ButtonPlay", "wait 6", "show" });
-        for (int i = 0; i < 6 * 9; i++)
-        {
-            int x = 2 + i % 3, y = 2 + i / 3 % 3;
-            lLines.AddRange(new[] { $"drag Square_{y}_{x} Square_{y}_{Math.Min(x + 1, 4)}", "wait 0.8", $"drag Square_{y}_{x} Square_{Math.Min(y + 1, 4)}_{x}", "wait 0.8" });
-        }
         try
         {
-            PlayerRun lRun = new PlayerRun().Run("GameEditor", lLines.ToArray());
+            PlayerRun lRun = new PlayerRun().Run("GameEditor", PlayedAndSwept(lLines, lName, 6 * 9));
             Assert.DoesNotContain("Exception", lRun.Output);
             Assert.Equal(pRunes, string.Join(" ", Regex.Matches(lRun.Output, "ImgResource\\d .*image (Rune\\d+_0)").Select(m => m.Groups[1].Value)));
             Assert.Equal(new[] { "GameEditor", "Logo", "Game", "Game", "GameEditor" },
                 lRun.Output.Split('\n').Where(l => l.StartsWith("scene: ")).Select(l => l.Substring(7).Trim()).Take(5));
+        }
+        finally { File.Delete(FileOf(lName)); }
+    }
+
+    /// <summary>
+    /// A rune lock painted beside the small board (square (5,3), shown as Square_3_5), its count 3 and rune 11 typed in:
+    /// each matched rune 11 flies to the lock and counts it down, and at 0 or below the lock opens (CLEARED).
+    /// </summary>
+    [Fact]
+    public void RuneLockPaintedInTheEditorCountsDownAsItsRuneIsMatchedAndOpens()
+    {
+        string lName = NewName();
+        List<string> lLines = SmallBoard((int)GameWinningCondition.NONE);
+        lLines.AddRange(new[] { "click SquareModifierD", "click Square_LOCK_RUNE_NORMAL", "drag Sqr_(9,9) Sqr_(5,3)", "click Sqr_(5,3)",
+            "type SquareUnlockCount 3", "type SquareUnlockRuneID 11", "click ButtonRunesPalette", "click Rune_11", "click Rune_12" });
+        try
+        {
+            PlayerRun lRun = new PlayerRun().Run("GameEditor", PlayedAndSwept(lLines, lName, 3 * 9).Append("show").ToArray());
+            Assert.DoesNotContain("Exception", lRun.Output);
+            string[] lLock = Regex.Matches(lRun.Output, "  Square_3_5 .*sprite Square(\\w+)\n(?:  (?:RuneImage|Cover) .*\n)*  Counter .*text \"(-?\\d+)\"")
+                .Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
+            // Fillers already in flight when it opens count on below 0.
+            Assert.Equal("LOCK_RUNE_NORMAL 3", lLock[0]);
+            Assert.Matches("^CLEARED (0|-\\d+)$", lLock[1]);
         }
         finally { File.Delete(FileOf(lName)); }
     }

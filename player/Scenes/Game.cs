@@ -220,6 +220,15 @@ public static partial class Scenes
             lVfx.PrefabStarEssence.AddComponent<EffectStarEssence>();
             lVfx.PrefabLavaSquareExplodes = Build.Prefab("LavaSquareExplodes");
             lVfx.PrefabLavaSquareExplodes.AddComponent<ParticleSystem>();
+            lVfx.PrefabRunelockFiller = Build.Prefab("RunelockFiller");
+            lVfx.PrefabRunelockFiller.AddComponent<ParticleSystem>();
+            lVfx.PrefabRunelockFiller.AddComponent<SpriteRenderer>();
+            lVfx.PrefabRunelockFiller.AddComponent<SpriteAnimSimpleIc>();
+            lVfx.PrefabRunelockFiller.AddComponent<EffectUnlockRune>().EventToFireOnEnd = "RuneLockCounterReduce";
+            lVfx.PrefabRunelockUnlocked = Build.Prefab("RunelockUnlocked");
+            lVfx.PrefabRunelockUnlocked.AddComponent<ParticleSystem>();
+            lVfx.PrefabStarEssenceCoverRemoved = Build.Prefab("StarEssenceCoverRemoved");
+            lVfx.PrefabStarEssenceCoverRemoved.AddComponent<ParticleSystem>();
             return lVfx;
         }
 
