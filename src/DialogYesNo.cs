@@ -91,6 +91,9 @@ public class DialogYesNo : MonoBehaviour, Fadeable
         }
         // IDs other than OK and Cancel are ignored after the click sound plays.
         UIIDs uiIds = (UIIDs)pButtonID;
+        if( mIsFadingOut ) {
+            return;
+        }
         switch( uiIds ) {
             case UIIDs.OKButton:
                 mPressedButton = (int)uiIds;
