@@ -94,12 +94,13 @@ public class EffectSquareToss : MonoBehaviour, IPoolable
         if(pTopSpr != null)
         {
             mTopRenderer.sprite = pTopSpr;
+            mTopRenderer.enabled = true;
             mTopSpriteToo = true;
         }
         else
         {
             // Without a top sprite the top renderer is disabled and skipped by the fade tweens; it
-            // is never re-enabled here, so a reused tile with a top sprite needs it enabled again.
+            // is enabled again above when a reused tile is given a top sprite.
             mTopRenderer.enabled = false;
         }
 
