@@ -78,14 +78,14 @@ public class FadeCanvasGroupPanel : MonoBehaviour
 					LeanTween.scale(component2, new Vector3(1f, 1f, 1f), pTimer * 0.95f).setDelay(pDelay).setEase(LeanTweenType.easeOutBack);
 				}
 			}
+			this.mIsFadingOut = false;
 			this.mFadeTimer = pTimer + pDelay;
 		}
 		else
 		{
-			// Reads element 0 before the length check, so fade-out needs a non-null first element;
-			// an inactive panel is left alone.
-			GameObject gameObject3 = this.mUIObjects[0];
-			if (!gameObject3.activeSelf)
+			// Element 0 may be missing or null; an inactive panel is left alone.
+			GameObject gameObject3 = this.mUIObjects.Length > 0 ? this.mUIObjects[0] : null;
+			if (gameObject3 != null && !gameObject3.activeSelf)
 			{
 				return;
 			}
