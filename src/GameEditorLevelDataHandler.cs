@@ -48,8 +48,8 @@ public class GameEditorLevelDataHandler : MonoBehaviour
 
     private LevelDataList JsonToLevelDataList(string pJson)
     {
-        // A default struct has null lists, so an empty or failed parse leaves GetNumLevels and
-        // GetLevelData throwing on the null list.
+        // A default struct has null lists, so an empty input leaves GetNumLevels and
+        // GetLevelData throwing on the null list; a failed parse is rethrown to the caller.
         LevelDataList lList = new LevelDataList();
 
         if (string.IsNullOrEmpty(pJson)) {
@@ -63,7 +63,7 @@ public class GameEditorLevelDataHandler : MonoBehaviour
         catch (System.Exception e)
         {
             GenLog.LogError("GameEditorLevelDataHandler.JsonToLevelDataList(): Error : " + e.Message);
-            lList = new LevelDataList();
+            throw;
         }
         return lList;
     }
@@ -170,8 +170,8 @@ public class GameEditorLevelDataHandler : MonoBehaviour
         // parse into LevelDataList
         try
         {
-            // JsonToLevelDataList catches its own errors, so a bad file gives an empty set here
-            // rather than reaching this catch.
+            // JsonToLevelDataList logs and rethrows parse errors, so a bad file reaches this catch
+            // and the previously loaded set is kept.
             mLevelData = _mInstance.JsonToLevelDataList(lFile.text);
         }
         catch (System.Exception e)
