@@ -107,7 +107,7 @@ public class GenMiscHelpers {
 				string IP = myWWW.text;     
 				
 				// Strip out unwanted HTML
-				if (string.IsNullOrEmpty(IP)) {
+				if (!string.IsNullOrEmpty(IP)) {
 					IP = IP.Substring(IP.IndexOf(':') + 1);
 					string MyIP = IP.Substring(0, IP.IndexOf('<'));
 				}
@@ -156,17 +156,16 @@ public class GenMiscHelpers {
 		int a = pN - pP;
 		if (a > pP) a = pP;
 
-		long c1 = 1, c2 = 1;
+		long c1 = 1;
 
 		for (int i = 0; i < a; i++)
 		{
-			// Multiplies the numerator and denominator as running products before a single
-			// division, which overflows long once n is large.
-			c1 *= pN - i;
-			c2 *= i + 1;
+			// Multiplies and divides at each step so the running value stays an exact
+			// intermediate combination, C(n, i+1).
+			c1 = c1 * (pN - i) / (i + 1);
 		}
 
-		return c1 / c2;
+		return c1;
 	}
 
 
