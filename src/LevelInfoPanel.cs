@@ -194,6 +194,8 @@ public class LevelInfoPanel : MonoBehaviour {
         // mWinningRuneNumber and mWinningRunes are paired by index. The number array must be at
         // least as long as the rune array.
         int[] pRuneReq = lData.mWinningRuneNumber;
+        mRunesCountToWin.Clear();
+        mRuneIdToUI.Clear();
 
         // determine no of squares that have to be flipped
         int noOfSquareToBeFlipped = 0;
