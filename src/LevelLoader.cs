@@ -250,6 +250,14 @@ public class LevelLoader : MonoBehaviour
     {
       LevelData aNewData = new LevelData();
 
+      if (mCurDifficulty != 0 && mCurLevelNumber >= 0)
+      {
+        FetchDataFromEditorUI();
+        GameEditorLevelDataHandler.AddUpdateLevelData(mCurLevelNumber, mCurDifficulty, mCurLevelData);
+        mCurLevelData = GameEditorLevelDataHandler.GetLevelData(mCurLevelNumber, 0);
+        PushLevelDataToEditorUI(mCurLevelData);
+      }
+
       mCurDifficulty = 0;
       TogglesDifficulty[mCurDifficulty].isOn = true;
 
