@@ -88,7 +88,10 @@ public class LogoManager : MonoBehaviour
                 if (mLogoTimer <= 0)
                 {
                     // The shown logo is removed, so index 0 is always the next one to display.
-                    mLogoImages.RemoveAt(0);
+                    if (mLogoImages.Count > 0)
+                    {
+                        mLogoImages.RemoveAt(0);
+                    }
                     mLogoTimer = 0.4f;
                     // Fade to black lasts 95 percent of the 0.4 second gap so it ends before the
                     // next step.
