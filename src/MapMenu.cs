@@ -99,8 +99,8 @@ public class MapMenu : MonoBehaviour {
 
             // Show flags for levels that that have been completed
             int _worldIndex = i - (int)UIIDs.BtnVillageGate;
-            // Assumes play stats exist, unlike the null check above.
-            int _totalLevelsCompleted = _playstats.mPlrSaveData.mPlayerStats.mCountLevelsCompleted;
+            // Without play stats, no levels count as completed.
+            int _totalLevelsCompleted = _playstats != null ? _playstats.mPlrSaveData.mPlayerStats.mCountLevelsCompleted : 0;
             // Only the area holding the current progress shows a flag; with 23 completed, area 2
             // gets it.
             if (_totalLevelsCompleted >= _worldIndex * 10 && _totalLevelsCompleted < (_worldIndex + 1) * 10)
