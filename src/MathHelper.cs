@@ -43,14 +43,14 @@ public class MathHelper{
 		Vector2 tCentre = GetCircleCentre (pPt1, pPt2, pRadius, pCircleDir);
 		float tAngle = GetAngleBetweenPointsOnCircle (pPt1, pPt2, pRadius);
 
-		// The arc starts at pPt1 and advances counter-clockwise by the central angle, so whether
-		// it ends at pPt2 depends on which circle was chosen.
+		// The arc starts at pPt1 and advances by the central angle, counter-clockwise on the first
+		// circle and clockwise on the second, so it ends at pPt2.
 		float tStartAngle = (float)(Math.Atan2 ((double)(pPt1.y - tCentre.y), (double)(pPt1.x - tCentre.x)));
 
 		List<Vector3> tList = new List<Vector3>();
 
 		float tCurAngle = tStartAngle;
-		float tAngleInc = tAngle / pNumPts;
+		float tAngleInc = (pCircleDir < 1 ? tAngle : -tAngle) / pNumPts;
 		// Inclusive bound, so pNumPts segments produce pNumPts+1 points including both ends.
 		for (int i = 0; i <= pNumPts; ++i) {
 			float tX = tCentre.x + pRadius * Mathf.Cos (tCurAngle);
