@@ -124,9 +124,9 @@ public class MemoryBoardManager : MonoBehaviour {
 			if ((mGridSize == GridSize.Mid && iii % 4 != 0) || mGridSize == GridSize.Max) {
 				lBackInx++;
 			}
-			// In C#, -1 % 2 is -1, so Min indexes the back array with -1 and depends on the array
-			// handling that value.
-			aFlipC.mSprtRndrrBackImg.sprite = mBackFlipCardPictures [lBackInx % 2];
+			// In C#, -1 % 2 is -1, so the remainder is wrapped into 0..1 before indexing the back
+			// array.
+			aFlipC.mSprtRndrrBackImg.sprite = mBackFlipCardPictures [((lBackInx % 2) + 2) % 2];
 			aFlipC.mSprtRndrrBackImg.size = aFlipC.mBackImgSize;
 			aFlipC.mSelf.SetParent (mSelf);
 			// Cards start at zero scale and with colliders off. They pop in after the board lands,
