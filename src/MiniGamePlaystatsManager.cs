@@ -189,7 +189,7 @@ public class MiniGamePlaystatsManager : MonoBehaviour
         PlayStatsIc playStats = GameManagerIc.GetPlayStats();
         // Once stars reach 2 they are never recomputed here, so the third star added by a cleared
         // event stays in place.
-        if ((int)playStats.mStars == 2) { return; }
+        if ((int)playStats.mStars >= 2) { return; }
 
         // Stars below 2 track progress as a fraction of mOneStarActions. With 12 actions and 9
         // done this gives 0.75, which is raised to 2. If mOneStarActions is still zero, the float
