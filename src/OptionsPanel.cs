@@ -95,6 +95,15 @@ public class OptionsPanel : MonoBehaviour {
                 mTogglesLevelLoseMode[i].interactable = false;
             }
         }
+        else {
+            for (int i = 0; i < mTogglesDifficulty.Count; i++) {
+                mTogglesDifficulty[i].interactable = true;
+            }
+
+            for (int i = 0; i < mTogglesLevelLoseMode.Count; i++) {
+                mTogglesLevelLoseMode[i].interactable = true;
+            }
+        }
 
         // Check box sounds start only after the stored values are set, so the setup itself stays
         // silent.
