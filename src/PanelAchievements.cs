@@ -46,8 +46,8 @@ public class PanelAchievements : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs on every fade in and adds a new click listener each time, so one click calls the
-    /// handler once per opening.
+    /// Runs on every fade in and replaces each button's click listener, so one click calls the
+    /// handler once.
     /// </summary>
     public void Init() {
 
@@ -83,6 +83,7 @@ public class PanelAchievements : MonoBehaviour {
                 aButton.interactable = false;
             }
 
+            aButton.onClick.RemoveAllListeners();
             aButton.onClick.AddListener(() => { OnClickAcheievemntButton(aName, aText, aSprite); });
 
             aCnt++;
