@@ -22,6 +22,8 @@ public class PeffectColorDestroyer : MonoBehaviour, IPoolable
     private ParticleSystem mPsys1;
     private ParticleSystem mPsys2;
     private ParticleSystem mPsys3;
+    private ParticleSystem.MinMaxCurve mRate1;
+    private ParticleSystem.MinMaxCurve mRate2;
 
     /// <summary>
     /// All timers are reset because pooled instances keep state from their last use.
@@ -36,9 +38,25 @@ public class PeffectColorDestroyer : MonoBehaviour, IPoolable
         mStartArc = false;
         
         if(mPsys1 == null)
-        { mPsys1 = ObjSmoke.GetComponent<ParticleSystem>(); }
+        {
+            mPsys1 = ObjSmoke.GetComponent<ParticleSystem>();
+            if (mPsys1 != null) { mRate1 = mPsys1.emission.rateOverTime; }
+        }
         if(mPsys2 == null)
-        { mPsys2 = ObjRandomRune.GetComponent<ParticleSystem>(); }
+        {
+            mPsys2 = ObjRandomRune.GetComponent<ParticleSystem>();
+            if (mPsys2 != null) { mRate2 = mPsys2.emission.rateOverTime; }
+        }
+        if (mPsys1 != null)
+        {
+            ParticleSystem.EmissionModule em1 = mPsys1.emission;
+            em1.rateOverTime = mRate1;
+        }
+        if (mPsys2 != null)
+        {
+            ParticleSystem.EmissionModule em2 = mPsys2.emission;
+            em2.rateOverTime = mRate2;
+        }
         if(mPsys3 == null)
         { mPsys3 = ObjCircularRune.GetComponent<ParticleSystem>(); }
     }
