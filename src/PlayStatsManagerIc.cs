@@ -669,7 +669,7 @@ public class PlayStatsManagerIc : MonoBehaviour
 			_lLevelStats.mScore = _ps.mScore;
 		}
 
-		if ((_lLevelStats.mBestPlayTime <= 0.1f) || (_lLevelStats.mBestPlayTime < _ps.mPlayTimer))
+		if ((_lLevelStats.mBestPlayTime <= 0.1f) || (_lLevelStats.mBestPlayTime > _ps.mPlayTimer))
 		{
 			_lLevelStats.mBestPlayTime = _ps.mPlayTimer;
 		}
