@@ -190,9 +190,8 @@ private void Start()
 		{
 			LeanTween.moveLocal(gameObject, pTarget, pTimer).setEase(LeanTweenType.easeInQuad).setDelay(pDelay);
 		}
-		// Each call shrinks the current scale by a further 10%. The scale builds up over calls
-		// until something resets it.
-		Vector3 vector = gameObject.transform.localScale * 0.9f;
+		// Each call sets the scale to 10% below BaseScale, so repeated calls do not compound.
+		Vector3 vector = new Vector3(BaseScale * 0.9f, BaseScale * 0.9f, gameObject.transform.localScale.z);
 		gameObject.transform.localScale = vector;
 		mTweenTimer = pTimer;
 	}
