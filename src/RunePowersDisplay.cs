@@ -67,6 +67,7 @@ public class RunePowersDisplay : MonoBehaviour
         {
 		    this.gameObject.SetActive(true);
             mUIObjects[(int)UIIDs.DisplayBase].transform.localScale = Vector3.one;
+            mIsFadingOut = false;
 
             // On the "Angkor Campaign" set the powers stay hidden for levels below 2; only the
             // base is reset.
