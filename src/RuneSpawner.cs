@@ -318,7 +318,7 @@ public class RuneSpawner : MonoBehaviour {
                         lRune.Move(lRune.mRuneData.mPosTarget, lTimeThisPart, lTimeNextPart);
                     }
                 }
-                this.mStateTimer = lTimeThisPart + lTimeNextPart;
+                this.mStateTimer += (0.05f * this.mRuneGrid.GetLength(0)) + lTimeNextPart;
             }
         } else if (this.mState == State.AnimatingRuneFall) {
             this.mStateTimer -= Time.deltaTime;
@@ -388,9 +388,11 @@ public class RuneSpawner : MonoBehaviour {
                 lGameMode == GameTypes.MATCH3_SWIPE2 ||
                 lGameMode == GameTypes.MATCH3_SWIPE_ANY) {
                 this.mAutoSpawn = true;
+                this.mAutoShiftColumns = false;
                 this.mAllowDiagonalRuneFall = true;
             } else if (lGameMode == GameTypes.MATCH3_PUZZLE) {
                 this.mAutoShiftColumns = true;
+                this.mAutoSpawn = false;
                 this.mAllowDiagonalRuneFall = false;
             }
 
@@ -1278,9 +1280,10 @@ public class RuneSpawner : MonoBehaviour {
                     go.transform.localPosition = lScript.mRuneData.mPosStarting;
 
                     // Runes that land deeper fade in with less delay. This fade-delay division is
-                    // only reached when not immediate; with lDistFinal 0 it divides 0 by 0, which
-                    // gives NaN as the delay.
-                    lScript.Fade(1f, lAlphaTime, lFadeDelay * (lDistFinal - lI) / lDistFinal);
+                    // only reached when not immediate; with lDistFinal 0 the single rune fades in
+                    // with no delay.
+                    lScript.Fade(1f, lAlphaTime,
+                        lDistFinal > 0 ? lFadeDelay * (lDistFinal - lI) / lDistFinal : 0f);
                     lScript.Move(lScript.mRuneData.mPosTarget, lTotalTimer, 0);
                     PlaceRuneAt(lSqF.mY + lI, lSqF.mX, lScript, true, lTotalTimer);
                 }
@@ -1399,7 +1402,7 @@ public class RuneSpawner : MonoBehaviour {
                 lLog += "]";
             }
 
-            for (int lR = 0; lR < lSqRows.Count; lR++) {
+            for (int lR = 0; lR < lSqRows.Count - 1; lR++) {
                 int[] lCols = lSqRows[lR];
                 int lDeltaDir = 0;
                 int lDeltaCount = 0;
