@@ -477,14 +477,12 @@ public class RuneSwapAndMatch : MonoBehaviour
 		// Standard vertical match. 
 		iX = pDestSq.mX;
 		bIsVert = true;
+		listMatchesHorizRight.Clear( );
+		listMatchesHorizLeft.Clear( );
+		iRuneToMatch_R = iRuneIDToMatch;
+		iRuneToMatch_L = iRuneIDToMatch;
 		if( pStartSq.mSquare.mRune.CanMatch( bIsVert ) )
 		{
-			listMatchesHorizRight.Clear( );
-			listMatchesHorizLeft.Clear( );
-
-			iRuneToMatch_R = iRuneIDToMatch;
-			iRuneToMatch_L = iRuneIDToMatch;
-			
 			iY = pDestSq.mY + 1;
 			for( ; iY < 14; ++iY )
 			{
