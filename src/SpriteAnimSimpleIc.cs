@@ -203,10 +203,12 @@ public class SpriteAnimSimpleIc : MonoBehaviour {
         if (AnimMode == SpriteAnimModeIc.Loop || AnimMode == SpriteAnimModeIc.PingPong)
         {
             AnimMode = SpriteAnimModeIc.Once;
+            mCurIxIncr = 1;
         }
         else if (AnimMode == SpriteAnimModeIc.ReverseLoop || AnimMode == SpriteAnimModeIc.ReversePingPong)
         {
             AnimMode = SpriteAnimModeIc.ReverseOnce;
+            mCurIxIncr = -1;
         }
     }
 
