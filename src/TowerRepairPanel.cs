@@ -78,7 +78,7 @@ public class TowerRepairPanel : MonoBehaviour, IPointerExitHandler
         {
             // A fade-in is ignored while the panel is already showing and its entry animation is
             // still running. This stops repeated hover events from restarting it.
-            if (gameObject.activeInHierarchy && mMinLife > 0.0f)
+            if (gameObject.activeInHierarchy && mMinLife > 0.0f && !mIsFadingOut)
             {
                 return;
             }
@@ -98,6 +98,8 @@ public class TowerRepairPanel : MonoBehaviour, IPointerExitHandler
             LeanTween.scale(rt, new Vector3(0.65f, 0.65f, 1.0f), pTimer).setDelay(pDelay).setEase(LeanTweenType.easeOutBack);
 
             mIsShowing = true;
+            mIsFadingOut = false;
+            mFadeTimer = 0.0f;
             mMinLife = pTimer+pDelay;
         }
         else
