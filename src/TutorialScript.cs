@@ -194,6 +194,7 @@ public class TutorialScript : MonoBehaviour
         // This stops any HOG tutorial coroutine from the previous scene, since it holds references
         // to that scene's objects.
         StopAllCoroutines();
+        mTutPanelShowing = false;
 
         mPlayStats = GameManagerIc.GetPlayStats();
 
@@ -316,15 +317,14 @@ public class TutorialScript : MonoBehaviour
 
     void ProcessEvents()
     {
-        // Only the oldest queued event is handled per call: the loop body always removes index 0
-        // and breaks. A burst of events is spread over later calls, one each. Events are still
-        // removed while help is skipped, so the queue keeps draining.
-        for (int aC = 0; aC < mEventsToProcess.Count; aC++)
+        // Queued events are handled oldest first until one of them shows a tip. Events after it
+        // stay queued for later calls. Events are still removed while help is skipped, so the
+        // queue keeps draining.
+        while (mEventsToProcess.Count > 0 && !mTutPanelShowing)
         {
             if (!mPlayStats.mPlrSaveData.mHelpIsSkipped)
-                TutorialEventHandler(mEventsToProcess[aC]);
-            mEventsToProcess.RemoveAt(aC);
-            break;
+                TutorialEventHandler(mEventsToProcess[0]);
+            mEventsToProcess.RemoveAt(0);
         }
     }
 
