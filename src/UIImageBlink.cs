@@ -28,9 +28,9 @@ public class UIImageBlink : MonoBehaviour
 			// One CycleTime is half a cosine period, e.g. CycleTime 1 goes color 0 to color 1 in 1
 			// s and back in the next.
 			float f = this.mTimer / this.CycleTime * 3.14159274f;
-			float a = Mathf.Cos(f);
-			// Weights a and b always sum to 1, but a runs from 1 to -1, so b reaches 2 and colors
-			// overshoot.
+			float a = (Mathf.Cos(f) + 1f) * 0.5f;
+			// Weights a and b always sum to 1, and a runs from 1 to 0, so b stays within 0 to 1 and
+			// colors blend between the two.
 			float b = 1f - a;
 			this.ImageToFade.color = this.FadeColors[0] * a + this.FadeColors[1] * b;
 		}
