@@ -46,6 +46,9 @@ public class UIInGameMenu : MonoBehaviour, Fadeable
 		if ( pFadeIn )
 		{
 			this.gameObject.SetActive(true);
+			mIsFadingOut = false;
+			LeanTween.cancel(this.gameObject);
+			LeanTween.cancel(mUIObjects[(int)(UIIDs.MainDialog)]);
 			
 			LeanTween.alphaCanvas(this.gameObject.GetComponent<CanvasGroup>(), 
 			                      1.0f, pTimer).setDelay(pDelay);
