@@ -738,6 +738,8 @@ public class UIWinDialog : MonoBehaviour, Fadeable
 
 
       mFadeTimer = pTimer + pDelay;
+
+      mState = State.FadingIn;
     }
 
     else
