@@ -47,6 +47,7 @@ public class VillageBuilding : MonoBehaviour, IPointerEnterHandler, IPointerExit
     {
         if (pFadeIn)
         {
+            mIsFadingOutInfoPanel = false;
             InfoPanel.SetActive(true);
             LeanTween.alphaCanvas(InfoPanel.GetComponent<CanvasGroup>(), 1.0f, pTimer).setDelay(pDelay);
 
