@@ -46,6 +46,8 @@ public class VillageStoryPanel : MonoBehaviour
         if (pFadeIn)
         {
             gameObject.SetActive(true);
+            mIsFadingOut = false;
+            LeanTween.cancel(Dialog);
 
             // Fade In Dialog text
             LeanTween.alphaCanvas(Dialog.GetComponent<CanvasGroup>(), 1f, pTimer).setDelay(pDelay);
