@@ -111,6 +111,15 @@ public class EditorTests
     }
 
     [Fact]
+    public void LevelAddedAtDifficulty1LeavesDifficulty0AsItWas()
+    {
+        JsonElement lSet = Saved("wait 0.2", "click ButtonAddLevel", "type LoseValueTextMoves 10", "click Difficulty1", "type LoseValueTextMoves 25",
+            "click ButtonAddLevel", "click ButtonNextLevel");
+        Assert.Equal(10f, Floats(lSet.GetProperty("mLevels0")[0], "mLoseVals")[0]);
+        Assert.Equal(25f, Floats(lSet.GetProperty("mLevels1")[0], "mLoseVals")[0]);
+    }
+
+    [Fact]
     public void RuneSpawnValuesSurviveMovingBetweenLevels()
     {
         JsonElement lLevels = Saved("wait 0.2", "click ButtonAddLevel", "click ButtonAddLevel", "click ButtonRunesPalette",
@@ -158,6 +167,20 @@ public class EditorTests
         Assert.Contains("Failed to open [" + lName + "]", lOut);
         Assert.Contains("No data to save!", lOut);
         Assert.False(File.Exists(FileOf(lName)));
+    }
+
+    [Fact]
+    public void LoadOfAFileThatIsNoLevelDataSaysWhyAndKeepsTheLevels()
+    {
+        string lBad = NewName();
+        File.WriteAllText(FileOf(lBad), "not level data");
+        try
+        {
+            JsonElement lSet = Saved("wait 0.2", "click ButtonAddLevel", "type LevelDataFileName " + lBad, "click ButtonLoad", "wait 1",
+                "click OKButton", "wait 1", "click ButtonAddLevel");
+            Assert.Equal(2, lSet.GetProperty("mLevels0").GetArrayLength());
+        }
+        finally { File.Delete(FileOf(lBad)); }
     }
 
     [Fact]

@@ -274,7 +274,7 @@ public class Match3Tests
     [Fact]
     public void FlippingEveryCoveredSquareWinsSavesTheLevelAndGoesBackToTheTower()
     {
-        using Session s = new Session(0);
+        using Session s = new Session(0, 0, p => p.mPlayerStats.mLevelStats.Add(new PlayerStatsPerLevel(0) { mBestPlayTime = 1000f }));
         for (int i = 0; i < 20; i++)
         {
             var (lRunes, lTypes) = s.Board();
@@ -292,6 +292,8 @@ public class Match3Tests
         Assert.Equal(1, lSave.GetProperty("mCurLevel").GetInt32());
         JsonElement lStats = lSave.GetProperty("mPlayerStats");
         Assert.True(lStats.GetProperty("mLevelStats")[0].GetProperty("mStars").GetInt32() >= 1);
+        // The seeded best of 1000 seconds gives way to this faster win.
+        Assert.InRange(lStats.GetProperty("mLevelStats")[0].GetProperty("mBestPlayTime").GetSingle(), 1f, 999f);
         Assert.True(lStats.GetProperty("mTrophies")[0].GetBoolean());
         // The level's runes pay for a first repair (TowerRepairInfo: 10 gold, 5 iron, 10 wood, 5 stone).
         int[] lFirstRepair = { 10, 5, 10, 5 };
