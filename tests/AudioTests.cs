@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Music and sound played from the start (issue 11). The stand-in has no speakers: `show` prints each playing pooled
+/// Music and sound played from the start. The stand-in has no speakers: `show` prints each playing pooled
 /// source of the AudioManager ("audio CLIP vol V", "oneshot CLIP vol V"); the mixer keeps what SetFloat was given.
 /// </summary>
 [Collection("Engine")]
@@ -82,7 +82,7 @@ public class AudioTests
         Assert.Equal(1f, Volume(lShows[1], "voice_level_complete"));
     }
 
-    /// <summary>Issue 18: that faded voice source, taken again by a new profile's start cutscene for its voice (PlayMusic), is heard.</summary>
+    /// <summary>That faded voice source, taken again by a new profile's start cutscene for its voice (PlayMusic), is heard.</summary>
     [Fact]
     public void AFadedSourceIsHeardAgainThroughPlayMusic()
     {
@@ -94,7 +94,7 @@ public class AudioTests
     }
 
     /// <summary>
-    /// Issue 18: PlaySfxMusicHelper, among the persistent objects, plays its table's rows: the loading music when a
+    /// PlaySfxMusicHelper, among the persistent objects, plays its table's rows: the loading music when a
     /// level is chosen to replay (until the level's start fades it), a sound when all hidden objects are found.
     /// </summary>
     [Fact]

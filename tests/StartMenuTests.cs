@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Start-up and the main menu (issue 4's jobs), each run from the first build scene; and the save, profile and
-/// settings rules they rest on (issue 3).
+/// Start-up and the main menu, each run from the first build scene; and the save, profile and
+/// settings rules they rest on.
 /// </summary>
 [Collection("Engine")]
 public class StartMenuTests

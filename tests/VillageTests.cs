@@ -3,7 +3,7 @@ using System.Text.Json;
 using Xunit;
 
 /// <summary>
-/// The level map and the village (issue 9), each started directly as the editor plays them, with a returning
+/// The level map and the village, each started directly as the editor plays them, with a returning
 /// player's profile and save seeded in the run's data folder.
 /// </summary>
 public class VillageTests
