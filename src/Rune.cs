@@ -118,8 +118,8 @@ private void Start()
 			// Pulses the scale around BaseScale minus 0.07 by 0.03 either way, so with BaseScale
 			// 0.5 the rune swings between 0.40 and 0.46. It runs only in Normal state, with
 			// pulsing allowed and graphics quality above zero.
-			float num = BaseScale - 0.07f + 0.03f * Mathf.Cos(mSizeAngle);
-			gameObject.transform.localScale = new Vector3(num, num, 1f);
+			float pulseScale = BaseScale - 0.07f + 0.03f * Mathf.Cos(mSizeAngle);
+			gameObject.transform.localScale = new Vector3(pulseScale, pulseScale, 1f);
 			// Wraps the angle after a full turn so it stays in the range 0 to 2π.
 			if (mSizeAngle > 6.2831855f)
 			{
@@ -142,8 +142,8 @@ private void Start()
 			// Bounce at the end of a fall: up 10 units, then back to 0, with the return delayed by
 			// one side time. The display flag clears when the return finishes. With pStartNow
 			// false this only resets the record.
-			float num = 10f;
-			LeanTween.moveLocalY(ObjBaseSprite, num, mEndFall.mFxEndFallOneSideTime * 0.95f).setEase(LeanTweenType.easeOutQuad);
+			float bounceHeight = 10f;
+			LeanTween.moveLocalY(ObjBaseSprite, bounceHeight, mEndFall.mFxEndFallOneSideTime * 0.95f).setEase(LeanTweenType.easeOutQuad);
 			LeanTween.moveLocalY(ObjBaseSprite, 0f, mEndFall.mFxEndFallOneSideTime).setEase(LeanTweenType.easeInQuad).setDelay(mEndFall.mFxEndFallOneSideTime)
 				.setOnComplete(delegate
 				{
@@ -191,8 +191,7 @@ private void Start()
 			LeanTween.moveLocal(gameObject, pTarget, pTimer).setEase(LeanTweenType.easeInQuad).setDelay(pDelay);
 		}
 		// Each call sets the scale to 10% below BaseScale, so repeated calls do not compound.
-		Vector3 vector = new Vector3(BaseScale * 0.9f, BaseScale * 0.9f, gameObject.transform.localScale.z);
-		gameObject.transform.localScale = vector;
+		gameObject.transform.localScale = new Vector3(BaseScale * 0.9f, BaseScale * 0.9f, gameObject.transform.localScale.z);
 		mTweenTimer = pTimer;
 	}
 
@@ -209,16 +208,16 @@ private void Start()
 		// The rune shrinks in the first half of the swap and grows back to BaseScale in the second
 		// half. Each scale tween uses 90% of its half. The upper rune shrinks to 0.7 and the lower
 		// one to 0.4, so the two are drawn at different sizes while they cross.
-		float num = pTimer / 2f * 0.9f;
+		float scaleTime = pTimer / 2f * 0.9f;
 		if (pIsUpper)
 		{
-			LeanTween.scale(gameObject, new Vector3(0.7f, 0.7f, 1f), num).setEase(LeanTweenType.easeInSine).setDelay(pDelay);
-			LeanTween.scale(gameObject, new Vector3(BaseScale, BaseScale, 1f), num).setEase(LeanTweenType.easeInSine).setDelay(pDelay + pTimer / 2f);
+			LeanTween.scale(gameObject, new Vector3(0.7f, 0.7f, 1f), scaleTime).setEase(LeanTweenType.easeInSine).setDelay(pDelay);
+			LeanTween.scale(gameObject, new Vector3(BaseScale, BaseScale, 1f), scaleTime).setEase(LeanTweenType.easeInSine).setDelay(pDelay + pTimer / 2f);
 		}
 		else
 		{
-			LeanTween.scale(gameObject, new Vector3(0.4f, 0.4f, 1f), num).setEase(LeanTweenType.easeInSine).setDelay(pDelay);
-			LeanTween.scale(gameObject, new Vector3(BaseScale, BaseScale, 1f), num).setEase(LeanTweenType.easeInSine).setDelay(pDelay + pTimer / 2f);
+			LeanTween.scale(gameObject, new Vector3(0.4f, 0.4f, 1f), scaleTime).setEase(LeanTweenType.easeInSine).setDelay(pDelay);
+			LeanTween.scale(gameObject, new Vector3(BaseScale, BaseScale, 1f), scaleTime).setEase(LeanTweenType.easeInSine).setDelay(pDelay + pTimer / 2f);
 		}
 		mTweenTimer = pTimer;
 	}
@@ -229,7 +228,7 @@ private void Start()
 		// movement. Each segment gets an equal share of the time: 0.4 over 4 points gives 0.1
 		// each. The path needs at least one point.
 		mRuneData.mPath = (Vector3[])pPath.Clone();
-		mRuneData.mPathTimer = pTimer / (float)pPath.Length;
+		mRuneData.mPathTimer = pTimer / pPath.Length;
 		mRuneData.mPathIx = 0;
 		mRuneData.mPathTimerVec = new float[] { mRuneData.mPathTimer };
 		if (pDelay <= 0.0001f)
@@ -278,27 +277,27 @@ private void Start()
 			return;
 		}
 		GameEventManagerIc.EnqueueEvent("RuneRemoved", mRuneData);
-		float num = 0.25f;
+		float shrinkTime = 0.25f;
 		// Timing: a 0.1 flash, then a spin over pTimer, and in the last 0.25 a shrink and fade.
 		// With pTimer 0.3 the shrink starts at 0.15 and ends at 0.4. The rune stays Disappearing
 		// for 0.2, then Dead for mTimerAnim = 0.2, then becomes CanRemove.
-		float num2 = pTimer - num;
-		float num3 = 0.6f;
-		float num4 = 0.1f;
+		float shrinkDelay = pTimer - shrinkTime;
+		float shrinkScale = 0.6f;
+		float flashTime = 0.1f;
 		// Stops running moves and scales first, so they cannot override the removal animation.
 		LeanTween.cancel(gameObject);
 		mSpriteRendererShine.sprite = mSpriteRenderer.sprite;
 		mSpriteRendererShine.material = RuneSelectedMaterial;
 		mSpriteRendererShine.color = new Color(1f, 1f, 1f, 0f);
-		LeanTween.alpha(ObjShine, 0.8f, num4 / 2f);
-		LeanTween.alpha(ObjShine, 0f, num4 / 2f).setDelay(num4 / 2f);
-		LeanTween.rotateAroundLocal(gameObject, Vector3.forward, 359f, pTimer).setDelay(num4);
-		LeanTween.scale(gameObject, new Vector3(num3, num3, 1f), num).setEase(LeanTweenType.easeOutQuad).setDelay(num4 + num2);
-		LeanTween.alpha(gameObject, 0f, num).setDelay(num4 + num2);
-		mRuneData.mTimer = num4 + 0.1f;
+		LeanTween.alpha(ObjShine, 0.8f, flashTime / 2f);
+		LeanTween.alpha(ObjShine, 0f, flashTime / 2f).setDelay(flashTime / 2f);
+		LeanTween.rotateAroundLocal(gameObject, Vector3.forward, 359f, pTimer).setDelay(flashTime);
+		LeanTween.scale(gameObject, new Vector3(shrinkScale, shrinkScale, 1f), shrinkTime).setEase(LeanTweenType.easeOutQuad).setDelay(flashTime + shrinkDelay);
+		LeanTween.alpha(gameObject, 0f, shrinkTime).setDelay(flashTime + shrinkDelay);
+		mRuneData.mTimer = flashTime + 0.1f;
 		mRuneData.mState = Rune.State.Disappearing;
-		mTweenTimer = num4 + pTimer;
-		mTimerAnim = num4 + pTimer - mRuneData.mTimer;
+		mTweenTimer = flashTime + pTimer;
+		mTimerAnim = flashTime + pTimer - mRuneData.mTimer;
 		if (ParticleSystemChild != null)
 		{
 			ParticleSystemChild.GetComponent<ParticleSystem>().Stop(true);
@@ -461,59 +460,59 @@ private void Start()
 
 	public void SetSprites(Sprite[] pSpriteMain, Sprite[] pSpriteShine, Sprite[] pSpriteModifer)
 	{
-		GameObject gameObject = this.ObjBaseSprite;
-		GameObject gameObject2 = this.ObjShine;
-		GameObject gameObject3 = this.ObjSmallSprite;
+		GameObject mainSpriteObj = this.ObjBaseSprite;
+		GameObject shineObj = this.ObjShine;
+		GameObject modifierObj = this.ObjSmallSprite;
 		if (mRuneData.mFlags > 0U)
 		{
 			// Flags 1 or 2 move the main sprite onto the small-sprite object at 0.6 scale. The
 			// modifier sprite is then drawn on this rune's root object.
 			if ((mRuneData.mFlags & 2U) == 2U || (mRuneData.mFlags & 1U) == 1U)
 			{
-				gameObject = this.ObjSmallSprite;
-				gameObject2 = this.ObjShine;
-				gameObject3 = base.gameObject;
-				gameObject.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
+				mainSpriteObj = this.ObjSmallSprite;
+				shineObj = this.ObjShine;
+				modifierObj = base.gameObject;
+				mainSpriteObj.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
 			}
 			else if ((mRuneData.mFlags & 4U) == 4U || (mRuneData.mFlags & 8U) == 8U)
 			{
-				gameObject3.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
-				gameObject2.transform.localScale = new Vector3(1.11f, 1.11f, 1f);
+				modifierObj.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
+				shineObj.transform.localScale = new Vector3(1.11f, 1.11f, 1f);
 			}
 			else if ((mRuneData.mFlags & 16U) == 16U)
 			{
-				gameObject3.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
-				gameObject2.transform.localScale = new Vector3(1.665f, 1.665f, 1f);
+				modifierObj.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
+				shineObj.transform.localScale = new Vector3(1.665f, 1.665f, 1f);
 			}
 			// The modifier animates only when it has more than one frame. With a single frame it
 			// is shown as a still image.
 			if (pSpriteModifer != null)
 			{
-				mSprAnimSmallSprite = gameObject3.GetComponent<SpriteAnimSimpleIc>();
+				mSprAnimSmallSprite = modifierObj.GetComponent<SpriteAnimSimpleIc>();
 				mSprAnimSmallSprite.SetupSprites(pSpriteModifer);
 				if (pSpriteModifer.Length > 1)
 				{
 					mSprAnimSmallSprite.enabled = true;
 					mSprAnimSmallSprite.StartAnimating(SpriteAnimSimpleIc.SpriteAnimModeIc.Loop, 0.2f, true);
 				}
-				gameObject3.GetComponent<SpriteRenderer>().enabled = true;
+				modifierObj.GetComponent<SpriteRenderer>().enabled = true;
 			}
 		}
-		mSprAnim = gameObject.GetComponent<SpriteAnimSimpleIc>();
-		mSprAnimShine = gameObject2.GetComponent<SpriteAnimSimpleIc>();
+		mSprAnim = mainSpriteObj.GetComponent<SpriteAnimSimpleIc>();
+		mSprAnimShine = shineObj.GetComponent<SpriteAnimSimpleIc>();
 		mSprAnim.SetupSprites(pSpriteMain);
 		if (pSpriteMain.Length > 1)
 		{
 			mSprAnim.enabled = true;
 			mSprAnim.StartAnimating(SpriteAnimSimpleIc.SpriteAnimModeIc.Loop, 0.2f, true);
 		}
-		gameObject.GetComponent<SpriteRenderer>().enabled = true;
+		mainSpriteObj.GetComponent<SpriteRenderer>().enabled = true;
 		// The shine sprites are loaded hidden and at zero alpha until ShineOnce shows them.
 		if (pSpriteShine != null)
 		{
 			mSprAnimShine.enabled = true;
 			mSprAnimShine.SetupSprites(pSpriteShine);
-			gameObject2.GetComponent<SpriteRenderer>().enabled = false;
+			shineObj.GetComponent<SpriteRenderer>().enabled = false;
 			mSprAnimShine.SetAlpha(0f);
 		}
 	}
