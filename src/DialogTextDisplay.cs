@@ -50,69 +50,69 @@ public class DialogTextDisplay : MonoBehaviour {
 	{
 		if (pFadeIn)
 		{
-			float pTimer2 = pTimer * 0.9f;
-			GameObject gameObject = this.mUIObjects[0];
-			CanvasGroup component = gameObject.GetComponent<CanvasGroup>();
-			component.alpha = 0.5f;
-			LeanTween.alphaCanvas(component, 1f, pTimer2).setDelay(pDelay);
-			RectTransform component2 = gameObject.GetComponent<RectTransform>();
-			component2.localScale = new Vector3(0.95f, 0.9f, 1f);
-			LeanTween.scale(component2, new Vector3(1f, 1f, 1f), pTimer2).setDelay(pDelay).setEase(LeanTweenType.easeOutQuad);
+			float fadeTime = pTimer * 0.9f;
+			GameObject dialogBase = this.mUIObjects[UIIDs.PanelDlg];
+			CanvasGroup dialogGroup = dialogBase.GetComponent<CanvasGroup>();
+			dialogGroup.alpha = 0.5f;
+			LeanTween.alphaCanvas(dialogGroup, 1f, fadeTime).setDelay(pDelay);
+			RectTransform dialogRect = dialogBase.GetComponent<RectTransform>();
+			dialogRect.localScale = new Vector3(0.95f, 0.9f, 1f);
+			LeanTween.scale(dialogRect, new Vector3(1f, 1f, 1f), fadeTime).setDelay(pDelay).setEase(LeanTweenType.easeOutQuad);
 			// Text slot indexes are always above 0, so this skips only the first line before any
 			// text was chosen.
 			if (this.mTextDisplayedIx > 0)
 			{
-				GameObject gameObject2 = this.mUIObjects[this.mTextDisplayedIx];
-				RectTransform component3 = gameObject2.GetComponent<RectTransform>();
-				LeanTween.alphaText(component3, 1f, pTimer2).setDelay(pDelay);
-				if (this.mTextDisplayedIx == 3)
+				GameObject textObj = this.mUIObjects[this.mTextDisplayedIx];
+				RectTransform textRect = textObj.GetComponent<RectTransform>();
+				LeanTween.alphaText(textRect, 1f, fadeTime).setDelay(pDelay);
+				if (this.mTextDisplayedIx == UIIDs.TextConversation)
 				{
-					component3.anchoredPosition = new Vector2(this.TextPosSmall.x, this.TextPosSmall.y);
+					textRect.anchoredPosition = new Vector2(this.TextPosSmall.x, this.TextPosSmall.y);
 				}
-				else if (this.mTextDisplayedIx == 5)
+				else if (this.mTextDisplayedIx == UIIDs.TextBig)
 				{
-					component3.anchoredPosition = new Vector2(this.TextPosBig.x, this.TextPosBig.y);
+					textRect.anchoredPosition = new Vector2(this.TextPosBig.x, this.TextPosBig.y);
 				}
 			}
 		}
 		else if (this.mTextDisplayedIx > 0)
 		{
-			float pTimer3 = pTimer * 0.9f;
-			GameObject gameObject3 = this.mUIObjects[0];
-			RectTransform component4 = gameObject3.GetComponent<RectTransform>();
-			LeanTween.scale(component4, new Vector3(0.95f, 0.9f, 1f), pTimer3).setDelay(pDelay).setEase(LeanTweenType.easeInQuad);
-			GameObject gameObject4 = this.mUIObjects[this.mTextDisplayedIx];
-			RectTransform component5 = gameObject4.GetComponent<RectTransform>();
-			LeanTween.alphaText(component5, 0f, pTimer3).setDelay(pDelay);
+			float fadeTime = pTimer * 0.9f;
+			GameObject dialogBase = this.mUIObjects[UIIDs.PanelDlg];
+			RectTransform dialogRect = dialogBase.GetComponent<RectTransform>();
+			LeanTween.scale(dialogRect, new Vector3(0.95f, 0.9f, 1f), fadeTime).setDelay(pDelay).setEase(LeanTweenType.easeInQuad);
+			GameObject textObj = this.mUIObjects[this.mTextDisplayedIx];
+			RectTransform textRect = textObj.GetComponent<RectTransform>();
+			LeanTween.alphaText(textRect, 0f, fadeTime).setDelay(pDelay);
 			// The text slides 20 units right of its resting position while fading out.
 			Vector3 to = new Vector3(20f, 0f, 0f);
-			if (this.mTextDisplayedIx == 3)
+			if (this.mTextDisplayedIx == UIIDs.TextConversation)
 			{
 				to += this.TextPosSmall;
 			}
-			else if (this.mTextDisplayedIx == 5)
+			else if (this.mTextDisplayedIx == UIIDs.TextBig)
 			{
 				to += this.TextPosBig;
 			}
-			LeanTween.move(component5, to, pTimer3).setDelay(pDelay);
+			LeanTween.move(textRect, to, fadeTime).setDelay(pDelay);
 		}
 	}
 	private IEnumerator TextTypingAnim(DlgDataAk pDlgData, float pTimer, float pDelay)
 	{
 		yield return new WaitForSeconds(pDelay);
 
-		this.mUIObjects[3].GetComponent<Text>().text = string.Empty;
-        this.mUIObjects[5].GetComponent<Text>().text = string.Empty;
+		this.mUIObjects[UIIDs.TextConversation].GetComponent<Text>().text = string.Empty;
+        this.mUIObjects[UIIDs.TextBig].GetComponent<Text>().text = string.Empty;
 
 		// The fade-in runs with the previous slot before the new one is picked, so it positions
 		// the old text slot.
 		this._FadeInfo(true, pTimer, 0f);
-		this.mTextDisplayedIx = 3;
+		this.mTextDisplayedIx = UIIDs.TextConversation;
         
 		// A line with neither speaker image nor name uses the big text slot.
 		if (pDlgData.mSpeakerImg == null && string.IsNullOrEmpty(pDlgData.mSpeakerName))
 		{
-			this.mTextDisplayedIx = 5;
+			this.mTextDisplayedIx = UIIDs.TextBig;
 		}
 
 		Text aDialogText =this.mUIObjects[this.mTextDisplayedIx].GetComponent<Text>();
@@ -122,10 +122,10 @@ public class DialogTextDisplay : MonoBehaviour {
 
 		aDialogText.text = string.Empty;
 		this.mDialogueEnd = false;
-		char[] array = aSpeechText.ToCharArray();
-		for (int i = 0; i < array.Length; i++)
+		char[] speechChars = aSpeechText.ToCharArray();
+		for (int i = 0; i < speechChars.Length; i++)
 		{
-			char c = array[i];
+			char c = speechChars[i];
 			// mDialogueEnd set from outside stops typing and shows the whole line at once.
 			if (!this.mDialogueEnd)
 			{
@@ -146,16 +146,16 @@ public class DialogTextDisplay : MonoBehaviour {
 	{
 		if (pDlgData.mSpeakerImg == null)
 		{
-			this.mUIObjects[1].GetComponent<Image>().sprite = this.TransparentSprite;
+			this.mUIObjects[UIIDs.ImgSpeaker].GetComponent<Image>().sprite = this.TransparentSprite;
 			// Without a speaker image the frame is hidden and a transparent sprite is shown.
-			this.mUIObjects[6].GetComponent<CanvasGroup>().alpha = 0f;
+			this.mUIObjects[UIIDs.ImgSpeakerFrame].GetComponent<CanvasGroup>().alpha = 0f;
 		}
 		else
 		{
-			this.mUIObjects[1].GetComponent<Image>().sprite = pDlgData.mSpeakerImg;
-			this.mUIObjects[6].GetComponent<CanvasGroup>().alpha = 1f;
+			this.mUIObjects[UIIDs.ImgSpeaker].GetComponent<Image>().sprite = pDlgData.mSpeakerImg;
+			this.mUIObjects[UIIDs.ImgSpeakerFrame].GetComponent<CanvasGroup>().alpha = 1f;
 		}
-		this.mUIObjects[2].GetComponent<Text>().text = LocalizationManager.GetTranslation(pDlgData.mSpeakerName, true, 0, true, false, null, null);
+		this.mUIObjects[UIIDs.TextSpeakerName].GetComponent<Text>().text = LocalizationManager.GetTranslation(pDlgData.mSpeakerName, true, 0, true, false, null, null);
 		base.StartCoroutine(this.TextTypingAnim(pDlgData, pTimer, pDelay));
 	}
 	public static void DisplayText(DlgDataAk pDlgData, float pTimer, float pDelay)
