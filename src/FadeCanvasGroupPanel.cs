@@ -58,24 +58,24 @@ public class FadeCanvasGroupPanel : MonoBehaviour
 			}
 			if (this.mUIObjects.Length > 0)
 			{
-				GameObject gameObject = this.mUIObjects[0];
-				if (gameObject != null)
+				GameObject dialogBase = this.mUIObjects[(int)UIIDs.DialogBase];
+				if (dialogBase != null)
 				{
-					gameObject.SetActive(true);
-					CanvasGroup component = gameObject.GetComponent<CanvasGroup>();
-					component.alpha = 0f;
-					LeanTween.alphaCanvas(component, 1f, pTimer).setDelay(pDelay);
+					dialogBase.SetActive(true);
+					CanvasGroup dialogGroup = dialogBase.GetComponent<CanvasGroup>();
+					dialogGroup.alpha = 0f;
+					LeanTween.alphaCanvas(dialogGroup, 1f, pTimer).setDelay(pDelay);
 				}
 			}
 			if (this.mUIObjects.Length > 1)
 			{
-				GameObject gameObject2 = this.mUIObjects[1];
-				if (gameObject2 != null)
+				GameObject mainDialog = this.mUIObjects[(int)UIIDs.MainDialog];
+				if (mainDialog != null)
 				{
-					RectTransform component2 = gameObject2.GetComponent<RectTransform>();
-					component2.localScale = new Vector3(0.5f, 0.5f, 1f);
+					RectTransform mainDialogRect = mainDialog.GetComponent<RectTransform>();
+					mainDialogRect.localScale = new Vector3(0.5f, 0.5f, 1f);
 					// The scale finishes at 95% of the fade time, slightly before the alpha does.
-					LeanTween.scale(component2, new Vector3(1f, 1f, 1f), pTimer * 0.95f).setDelay(pDelay).setEase(LeanTweenType.easeOutBack);
+					LeanTween.scale(mainDialogRect, new Vector3(1f, 1f, 1f), pTimer * 0.95f).setDelay(pDelay).setEase(LeanTweenType.easeOutBack);
 				}
 			}
 			this.mIsFadingOut = false;
@@ -84,23 +84,23 @@ public class FadeCanvasGroupPanel : MonoBehaviour
 		else
 		{
 			// Element 0 may be missing or null; an inactive panel is left alone.
-			GameObject gameObject3 = this.mUIObjects.Length > 0 ? this.mUIObjects[0] : null;
-			if (gameObject3 != null && !gameObject3.activeSelf)
+			GameObject dialogBase = this.mUIObjects.Length > 0 ? this.mUIObjects[(int)UIIDs.DialogBase] : null;
+			if (dialogBase != null && !dialogBase.activeSelf)
 			{
 				return;
 			}
 			this.mFadedIn = false;
-			if (this.mUIObjects.Length > 0 && gameObject3 != null)
+			if (this.mUIObjects.Length > 0 && dialogBase != null)
 			{
-				LeanTween.alphaCanvas(gameObject3.GetComponent<CanvasGroup>(), 0f, pTimer * 0.9f).setDelay(pDelay);
+				LeanTween.alphaCanvas(dialogBase.GetComponent<CanvasGroup>(), 0f, pTimer * 0.9f).setDelay(pDelay);
 			}
 			if (this.mUIObjects.Length > 1)
 			{
-				GameObject gameObject4 = this.mUIObjects[1];
-				if (gameObject4 != null)
+				GameObject mainDialog = this.mUIObjects[(int)UIIDs.MainDialog];
+				if (mainDialog != null)
 				{
-					RectTransform component3 = gameObject4.GetComponent<RectTransform>();
-					LeanTween.scale(component3, new Vector3(0.5f, 0.5f, 1f), pTimer).setDelay(pDelay).setEase(LeanTweenType.easeOutQuad);
+					RectTransform mainDialogRect = mainDialog.GetComponent<RectTransform>();
+					LeanTween.scale(mainDialogRect, new Vector3(0.5f, 0.5f, 1f), pTimer).setDelay(pDelay).setEase(LeanTweenType.easeOutQuad);
 				}
 			}
 			this.mIsFadingOut = true;
