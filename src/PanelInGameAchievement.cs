@@ -60,22 +60,22 @@ public class PanelInGameAchievement : MonoBehaviour
 			// Alpha reaches full in half the slide time; name scaling and icon spin start at that
 			// halfway point.
 			LeanTween.alphaCanvas(base.gameObject.GetComponent<CanvasGroup>(), 1f, pTimer / 2f).setDelay(pDelay);
-			RectTransform component = this.mUIObjects[0].GetComponent<RectTransform>();
+			RectTransform rect = this.mUIObjects[(int)UIIDs.PanelBase].GetComponent<RectTransform>();
 			// X is reset to 0 and only y moves from pStart to pStop; x of both vectors is unused.
-			component.anchoredPosition = new Vector2(0f, this.pStart.y);
-			LeanTween.move(component, new Vector3(component.anchoredPosition.x, this.pStop.y, 0f), pTimer).setEase(LeanTweenType.easeOutQuad).setDelay(pDelay);
-			component = this.mUIObjects[3].GetComponent<RectTransform>();
-			component.localScale = new Vector3(0.5f, 0.5f, 1f);
-			LeanTween.scale(component, new Vector3(1f, 1f, 1f), pTimer).setDelay(pDelay + pTimer / 2f).setEase(LeanTweenType.easeOutBack);
-			component = this.mUIObjects[1].GetComponent<RectTransform>();
+			rect.anchoredPosition = new Vector2(0f, this.pStart.y);
+			LeanTween.move(rect, new Vector3(rect.anchoredPosition.x, this.pStop.y, 0f), pTimer).setEase(LeanTweenType.easeOutQuad).setDelay(pDelay);
+			rect = this.mUIObjects[(int)UIIDs.TextAchievName].GetComponent<RectTransform>();
+			rect.localScale = new Vector3(0.5f, 0.5f, 1f);
+			LeanTween.scale(rect, new Vector3(1f, 1f, 1f), pTimer).setDelay(pDelay + pTimer / 2f).setEase(LeanTweenType.easeOutBack);
+			rect = this.mUIObjects[(int)UIIDs.ImgAchiev].GetComponent<RectTransform>();
 			// 361 degrees makes a full turn that ends one degree past the start.
-			LeanTween.rotate(component, 361f, pTimer).setDelay(pDelay + pTimer / 2f);
+			LeanTween.rotate(rect, 361f, pTimer).setDelay(pDelay + pTimer / 2f);
 		}
 		else
 		{
 			LeanTween.alphaCanvas(base.gameObject.GetComponent<CanvasGroup>(), 0f, pTimer).setDelay(pDelay);
-			RectTransform component2 = this.mUIObjects[0].GetComponent<RectTransform>();
-			LeanTween.move(component2, new Vector3(component2.anchoredPosition.x, this.pStart.y, 0f), pTimer).setEase(LeanTweenType.easeInQuad).setDelay(pDelay);
+			RectTransform panelRect = this.mUIObjects[(int)UIIDs.PanelBase].GetComponent<RectTransform>();
+			LeanTween.move(panelRect, new Vector3(panelRect.anchoredPosition.x, this.pStart.y, 0f), pTimer).setEase(LeanTweenType.easeInQuad).setDelay(pDelay);
 			this.mIsFadingOut = true;
 			this.mFadeTimer = pTimer + pDelay;
 		}
@@ -86,8 +86,8 @@ public class PanelInGameAchievement : MonoBehaviour
 	}
 	public void Setup(Sprite pAchievementSprite, string pAchieveName, bool pDieOnFadeOut)
 	{
-		this.mUIObjects[1].GetComponent<Image>().sprite = pAchievementSprite;
-		this.mUIObjects[3].GetComponent<Text>().text = pAchieveName;
+		this.mUIObjects[(int)UIIDs.ImgAchiev].GetComponent<Image>().sprite = pAchievementSprite;
+		this.mUIObjects[(int)UIIDs.TextAchievName].GetComponent<Text>().text = pAchieveName;
 		this.ToggleDieOnFadeout(pDieOnFadeOut);
 	}
 }
