@@ -63,15 +63,15 @@ public class DialogYesNo : MonoBehaviour, Fadeable
 			base.gameObject.SetActive(true);
 			LeanTween.alphaCanvas(base.gameObject.GetComponent<CanvasGroup>(), 1f, pTimer).setDelay(pDelay);
 			// Index 2 is MainDialog; it pops from half scale with an overshoot ease.
-			RectTransform component = this.mUIObjects[2].GetComponent<RectTransform>();
-			component.localScale = new Vector3(0.5f, 0.5f, 1f);
-			LeanTween.scale(component, new Vector3(1f, 1f, 1f), pTimer).setDelay(pDelay).setEase(LeanTweenType.easeOutBack);
+			RectTransform mainDialogRect = this.mUIObjects[(int)UIIDs.MainDialog].GetComponent<RectTransform>();
+			mainDialogRect.localScale = new Vector3(0.5f, 0.5f, 1f);
+			LeanTween.scale(mainDialogRect, new Vector3(1f, 1f, 1f), pTimer).setDelay(pDelay).setEase(LeanTweenType.easeOutBack);
 		}
 		else
 		{
 			LeanTween.alphaCanvas(base.gameObject.GetComponent<CanvasGroup>(), 0f, pTimer).setDelay(pDelay);
-			RectTransform component2 = this.mUIObjects[2].GetComponent<RectTransform>();
-			LeanTween.scale(component2, new Vector3(0.5f, 0.5f, 1f), pTimer).setDelay(pDelay);
+			RectTransform mainDialogRect = this.mUIObjects[(int)UIIDs.MainDialog].GetComponent<RectTransform>();
+			LeanTween.scale(mainDialogRect, new Vector3(0.5f, 0.5f, 1f), pTimer).setDelay(pDelay);
 			this.mIsFadingOut = true;
 			// Fade-out ends after delay plus duration, e.g. 0.1 + 0.2 = 0.3 s for button presses.
 			this.mFadeTimer = pTimer + pDelay;
@@ -122,19 +122,19 @@ public class DialogYesNo : MonoBehaviour, Fadeable
 	}
 	public void SetInstructionText(string pText)
 	{
-		Text component = this.mUIObjects[3].GetComponent<Text>();
-		component.text = pText;
+		Text instructionText = this.mUIObjects[(int)UIIDs.InstructionText].GetComponent<Text>();
+		instructionText.text = pText;
 	}
 	public void SetButtonText(string pOkButtonText, string pCancelButtonText)
 	{
 		// An empty string keeps the current label; a null string throws.
 		if (pOkButtonText.Length > 0)
 		{
-			this.mUIObjects[4].GetComponent<Text>().text = pOkButtonText;
+			this.mUIObjects[(int)UIIDs.OKButtonText].GetComponent<Text>().text = pOkButtonText;
 		}
 		if (pCancelButtonText.Length > 0)
 		{
-			this.mUIObjects[5].GetComponent<Text>().text = pCancelButtonText;
+			this.mUIObjects[(int)UIIDs.CancelButtonText].GetComponent<Text>().text = pCancelButtonText;
 		}
 	}
 }
