@@ -32,20 +32,19 @@ public class Cutscenes : MonoBehaviour
 		{
 			// Caches Text or Image per slot at the same index; slots with neither stay null.
 			this.mUIObjComponents = new object[this.mUIObjects.Length];
-			int num = 0;
-			GameObject[] array = this.mUIObjects;
-			for (int i = 0; i < array.Length; i++)
+			int slot = 0;
+			for (int i = 0; i < this.mUIObjects.Length; i++)
 			{
-				GameObject gameObject = array[i];
-				if (gameObject.GetComponent<Text>() != null)
+				GameObject uiObject = this.mUIObjects[i];
+				if (uiObject.GetComponent<Text>() != null)
 				{
-					this.mUIObjComponents[num] = gameObject.GetComponent<Text>();
+					this.mUIObjComponents[slot] = uiObject.GetComponent<Text>();
 				}
-				else if (gameObject.GetComponent<Image>() != null)
+				else if (uiObject.GetComponent<Image>() != null)
 				{
-					this.mUIObjComponents[num] = gameObject.GetComponent<Image>();
+					this.mUIObjComponents[slot] = uiObject.GetComponent<Image>();
 				}
-				num++;
+				slot++;
 			}
 		}
 		PlayStatsIc playStats = GameManagerIc.GetPlayStats();
