@@ -30,11 +30,11 @@ public class InfoDisplayTop : MonoBehaviour
 		// by an old fade-out.
 		LeanTween.cancel(base.gameObject);
 		this.mText.text = pText;
-		CanvasGroup component = base.gameObject.GetComponent<CanvasGroup>();
-		LeanTween.alphaCanvas(component, 1f, this.mFadeInTime);
+		CanvasGroup canvasGroup = base.gameObject.GetComponent<CanvasGroup>();
+		LeanTween.alphaCanvas(canvasGroup, 1f, this.mFadeInTime);
 		// Hide starts after fade-in plus display time, 0.3 + 3 = 3.3 s by default, and takes 0.1
 		// s.
-		LeanTween.alphaCanvas(component, 0f, 0.1f).setDelay(this.mFadeInTime + this.mDisplayTime);
+		LeanTween.alphaCanvas(canvasGroup, 0f, 0.1f).setDelay(this.mFadeInTime + this.mDisplayTime);
 	}
 	private void AddEventHandlers()
 	{
@@ -48,13 +48,13 @@ public class InfoDisplayTop : MonoBehaviour
 	{
 		if (pEvent.mEventType == "DisplayInfoTextTop")
 		{
-			string text = (string)pEvent.mEventData;
-			string text2 = LocalizationManager.GetTranslation(text, true, 0, true, false, null, null);
-			if (string.IsNullOrEmpty(text2))
+			string textKey = (string)pEvent.mEventData;
+			string translated = LocalizationManager.GetTranslation(textKey, true, 0, true, false, null, null);
+			if (string.IsNullOrEmpty(translated))
 			{
-				text2 = text;
+				translated = textKey;
 			}
-			this.DisplayText(text2);
+			this.DisplayText(translated);
 		}
 	}
 }
