@@ -20,8 +20,7 @@ public class UIHintButton : MonoBehaviour
 	private WaitForSeconds mWait01 = new WaitForSeconds(0.1f);
 	private void Start()
 	{
-		Vector3 vector = base.gameObject.transform.TransformPoint(0f, 0f, 0f);
-		this.ObjParticleSystem.transform.position = vector;
+		this.ObjParticleSystem.transform.position = base.gameObject.transform.TransformPoint(0f, 0f, 0f);
 	}
 	private void Update()
 	{
@@ -94,10 +93,10 @@ public class UIHintButton : MonoBehaviour
 		AudioManager.PlaySfx("ui_button_click_big");
 		GameEventManagerIc.EnqueueEvent("HintButtonActivated", 0);
 		this.mHintIsFilled = false;
-		ParticleSystem component = this.ObjParticleSystem.GetComponent<ParticleSystem>();
-		component.Stop();
-		Image component2 = this.HintButton.gameObject.GetComponent<Image>();
-		component2.sprite = this.ButtonSprites[1];
+		ParticleSystem particles = this.ObjParticleSystem.GetComponent<ParticleSystem>();
+		particles.Stop();
+		Image buttonImage = this.HintButton.gameObject.GetComponent<Image>();
+		buttonImage.sprite = this.ButtonSprites[1];
 		// Refill starts about 0.6 s after use; the drain takes 90% of that, 0.54 s.
 		this.mRefillTimer = 0.6f;
 		this.FillImage.fillAmount = 1f;
