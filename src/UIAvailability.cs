@@ -16,18 +16,17 @@ public class UIAvailability : MonoBehaviour
 	private void Start()
 	{
 		// Stays true unless Windows is listed; other platforms in the list have no effect.
-		bool flag = true;
-		UIAvailability.Platforms[] unAvailableOnPlatforms = this.UnAvailableOnPlatforms;
-		for (int i = 0; i < unAvailableOnPlatforms.Length; i++)
+		bool available = true;
+		for (int i = 0; i < this.UnAvailableOnPlatforms.Length; i++)
 		{
-			UIAvailability.Platforms platforms = unAvailableOnPlatforms[i];
-			if (platforms == UIAvailability.Platforms.Windows)
+			UIAvailability.Platforms platform = this.UnAvailableOnPlatforms[i];
+			if (platform == UIAvailability.Platforms.Windows)
 			{
-				flag = false;
+				available = false;
 				break;
 			}
 		}
-		if (!flag)
+		if (!available)
 		{
 			base.gameObject.SetActive(false);
 		}
