@@ -27,7 +27,7 @@ public class UIImageBlink : MonoBehaviour
 			this.mTimer += Time.deltaTime;
 			// One CycleTime is half a cosine period, e.g. CycleTime 1 goes color 0 to color 1 in 1
 			// s and back in the next.
-			float f = this.mTimer / this.CycleTime * 3.14159274f;
+			float f = this.mTimer / this.CycleTime * Mathf.PI;
 			float a = (Mathf.Cos(f) + 1f) * 0.5f;
 			// Weights a and b always sum to 1, and a runs from 1 to 0, so b stays within 0 to 1 and
 			// colors blend between the two.
