@@ -392,7 +392,7 @@ public class RuneSwapAndMatch : MonoBehaviour
 				{
 					Rune oRune = _oBoard[ iY, iX ].mRune;
 					// Don't match the rune being swapped
-					if( ( Rune )oRune == oRuneToSwap )
+					if( oRune == oRuneToSwap )
 					{
 						break;
 					}
@@ -424,7 +424,7 @@ public class RuneSwapAndMatch : MonoBehaviour
 				{
 					Rune oRune = _oBoard[ iY, iX ].mRune;
 					// Don't match the rune being swapped
-					if( ( Rune )oRune == oRuneToSwap )
+					if( oRune == oRuneToSwap )
 					{
 						break;
 					}
@@ -491,7 +491,7 @@ public class RuneSwapAndMatch : MonoBehaviour
 				{
 					Rune oRune = _oBoard[ iY, iX ].mRune;
 					// Don't match the rune being swapped
-					if( ( Rune )oRune == oRuneToSwap )
+					if( oRune == oRuneToSwap )
 					{
 						break;
 					}
@@ -520,7 +520,7 @@ public class RuneSwapAndMatch : MonoBehaviour
 				{
 					Rune oRune = _oBoard[ iY, iX ].mRune;
 					// Don't match the rune being swapped
-					if( ( Rune )oRune == oRuneToSwap )
+					if( oRune == oRuneToSwap )
 					{
 						break;
 					}

@@ -264,7 +264,7 @@ public class TowerSceneManager : MonoBehaviour {
 		GameManagerIc.SetLoseCondition((GameLoseCondition)lSaveData.mCurLossCondition);
 		GameManagerIc.UpdateCurrentLevel(pLevelIx);
 		// BeginGame waits 0.4 seconds past the fade-out.
-		GameEventManagerIc.EnqueueEvent("BeginGame", (object)(lFadeOutDur + .4f));
+		GameEventManagerIc.EnqueueEvent("BeginGame", lFadeOutDur + .4f);
   }
 
   public void OnButtonPress(int pId){

@@ -54,7 +54,7 @@ public class UILevelChooseDialog : MonoBehaviour
             lButton.interactable = false;
         }
         gameObject.GetComponent<FadeCanvasGroupPanel>().Fade(false, 0.2f, 0f);
-        GameEventManagerIc.EnqueueEvent("StartPlayingLevel", (object)pLevelIx);
+        GameEventManagerIc.EnqueueEvent("StartPlayingLevel", pLevelIx);
     }
 
     /// <summary>
