@@ -241,7 +241,7 @@ public class PlrAchievementsManager : MonoBehaviour
 
 				case AchievementIDs.TenMarksTheSpot:
 				{
-					// The goal is reached at 9 completed levels, not 10 as the enum comment says.
+					// mCountLevelsCompleted holds the index of the highest level won, so 9 means ten levels.
 					if ( !lPlayStats.mPlrSaveData.mPlayerStats.mTrophies[iBit] && lPlayStats.mPlrSaveData.mPlayerStats.mCountLevelsCompleted >= 9 )
 						_UpdateAchievement( lAchID, 0f );
 				}
