@@ -84,25 +84,13 @@ public class OptionsPanel : MonoBehaviour {
         mTogglesLevelLoseMode[mPlrGameSettingsData.mEndingMode].isOn = true;
         mTogglesGraphics[mPlrGameSettingsData.mGraphicsQuality].isOn = true;
 
-        if (pGameIsPlaying) {
-
-            // Difficulty and ending mode are locked while a game is running.
-            for (int i = 0; i < mTogglesDifficulty.Count; i++) {
-                mTogglesDifficulty[i].interactable = false;
-            }
-
-            for (int i = 0; i < mTogglesLevelLoseMode.Count; i++) {
-                mTogglesLevelLoseMode[i].interactable = false;
-            }
+        // Difficulty and ending mode are locked while a game is running, and open again otherwise.
+        for (int i = 0; i < mTogglesDifficulty.Count; i++) {
+            mTogglesDifficulty[i].interactable = !pGameIsPlaying;
         }
-        else {
-            for (int i = 0; i < mTogglesDifficulty.Count; i++) {
-                mTogglesDifficulty[i].interactable = true;
-            }
 
-            for (int i = 0; i < mTogglesLevelLoseMode.Count; i++) {
-                mTogglesLevelLoseMode[i].interactable = true;
-            }
+        for (int i = 0; i < mTogglesLevelLoseMode.Count; i++) {
+            mTogglesLevelLoseMode[i].interactable = !pGameIsPlaying;
         }
 
         // Check box sounds start only after the stored values are set, so the setup itself stays
