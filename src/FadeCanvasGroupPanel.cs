@@ -90,7 +90,7 @@ public class FadeCanvasGroupPanel : MonoBehaviour
 				return;
 			}
 			this.mFadedIn = false;
-			if (this.mUIObjects.Length > 0 && dialogBase != null)
+			if (dialogBase != null)
 			{
 				LeanTween.alphaCanvas(dialogBase.GetComponent<CanvasGroup>(), 0f, pTimer * 0.9f).setDelay(pDelay);
 			}
