@@ -202,8 +202,9 @@ public class RuneEffectsHandler : MonoBehaviour {
                 vRuneEffect.mIDRunesToRemove = (int)vLevelData.mLoseVals[0] - vPlayStats.mMoves;
             } else if ( vLevelData.mLoseCond == GameLoseCondition.TIMED ) {
                 vRuneEffect.mIDRunesToRemove = (int)((vLevelData.mLoseVals[1] - vPlayStats.mPlayTimer + 7.5f) / 15f);
+            } else {
+                vRuneEffect.mIDRunesToRemove = 20;
             }
-            vRuneEffect.mIDRunesToRemove = 20;
 
             mEffects.Add(vRuneEffect);
         } else if ( pEvent.mEventType == "TridentUsed" ) {
@@ -997,7 +998,8 @@ public class RuneEffectsHandler : MonoBehaviour {
                 vSquare.mRune.Disappear( 0.3f );
             }   
 
-            GameEventManagerIc.EnqueueEvent("CallLightning", vSquare.mRune.mRuneData.mPosTarget);
+            // A square whose rune is gone by now is struck at its own place.
+            GameEventManagerIc.EnqueueEvent("CallLightning", vSquare.mRune != null ? vSquare.mRune.mRuneData.mPosTarget : vSquare.transform.position);
 
             pRuneEffect.mState = -1;
         }

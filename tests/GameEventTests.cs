@@ -51,6 +51,24 @@ public class GameEventTests
         Assert.Equal("Tower", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
+    /// <summary>A trident whose square has lost its rune by the time it strikes (here a blocked square) still strikes it and ends.</summary>
+    [Fact]
+    public void TridentOnASquareWithoutARuneStrikesTheSquareAndEnds()
+    {
+        PlayerRun lRun = new PlayerRun();
+        Journey.SeedReturningPlayer(lRun, 0);
+        Commands lCommands = lRun.InProcess();
+        foreach (string l in Journey.Concat(Journey.ToLevel, "wait 3")) { lCommands.Run(l); }
+        Square lEmpty = BoardManager.GetBoardGrid()[0, 0];
+        object lStruck = null;
+        GameEventManagerIc.AddHandler("CallLightning", e => lStruck = e.mEventData);
+        int lErrors = Engine.ExceptionCount;
+        GameEventManagerIc.EnqueueEvent("TridentUsed", new SquareInfo(lEmpty, 0, 0));
+        lCommands.Run("wait 1");
+        Assert.Equal(lErrors, Engine.ExceptionCount);
+        Assert.Equal(lEmpty.transform.position, lStruck);
+    }
+
     [Fact]
     public void RemovedHandlerNoLongerRuns()
     {

@@ -285,6 +285,12 @@ public class Match3Tests
                 .ThenByDescending(w => w.Cells.Count(c => lCovered.Any(k => k.Item2 == c.Item2 && k.Item1 < c.Item1))).ThenByDescending(w => w.Cells.Count).First();
             s.Swap(lBest.A, lBest.B, 0.5f);
         }
+        // The fireworks spawn a modifier for each move left, and the HUD counts them down from there (the first look,
+        // half a second at most after the one before, may come a few spawns late).
+        for (int i = 0; i < 100 && !s.Output.Contains("text \"FIREWORKS\""); i++) { s.Send("wait 0.1", "show"); }
+        Func<string, int> lCount = pLabel => int.Parse(Regex.Match(s.Output, @"TextMovesLeft \([^)]*\): text """ + pLabel +
+            @"""\n  TextMovesLeftNo \([^)]*\): text ""(\d+)""", pLabel == "FIREWORKS" ? RegexOptions.None : RegexOptions.RightToLeft).Groups[1].Value);
+        Assert.InRange(lCount("FIREWORKS"), lCount("MOVES LEFT") - 5, lCount("MOVES LEFT") - 1);
         string lShow = s.WaitFor(@"WinMainDialog \([^)]*\): image WinDialog$", 20);
         Assert.Contains("Level Stats lvl = 0, mstars = ", s.Output);
         Assert.Matches(@"TextAchievName \([^)]*\): text ""\w", s.Output);
