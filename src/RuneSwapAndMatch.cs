@@ -781,7 +781,7 @@ public class RuneSwapAndMatch : MonoBehaviour
 		
 		bool bMatched = false;
 
-		for( int i = 0; i < iRows - 1; ++i )
+		for( int i = 0; i < iRows; ++i )
 		{
 			for( int j = 0; j < iCols; ++j )
 			{
