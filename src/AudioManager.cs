@@ -113,9 +113,8 @@ public class AudioManager : MonoBehaviour
         #region Set Audio Source Pool
         if (mAudioMixerData != null && mAudioMixerData.Length > 0)
         {
-            // Exactly five groups are built, so mAudioMixerData needs at least five entries. Each
-            // gets AudioSrcSizes[i] sources, or 10 if no size is given.
-            for (int i = 0; i < 5; i++)
+            // Each mixer group gets AudioSrcSizes[i] sources, or 10 if no size is given.
+            for (int i = 0; i < mAudioMixerData.Length; i++)
             {
                 int Size = 10;
                 if (AudioSrcSizes != null && AudioSrcSizes.Length > i)
@@ -430,6 +429,8 @@ public class AudioManager : MonoBehaviour
 
         mAudioSrcPlaying[pSoundID].mAudioSource.Stop();
         mAudioSrcPlaying.Remove(pSoundID);
+        // A fade left running would go on changing the pooled source once another sound takes it.
+        mFadingData.RemoveAll(pFade => pFade.mAudioID == pSoundID);
     }
 
     /// <summary>
