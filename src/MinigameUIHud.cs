@@ -268,14 +268,12 @@ public class MinigameUIHud : MonoBehaviour
         // to display score changing
         if (mScoreShowing < mScoreCur)
         {
-            // The text shows the value from before the step, so the final number appears one frame
-            // after mScoreShowing catches up.
-            mScoreText.text = mScoreShowing.ToString();
             mScoreShowing = mScoreShowing + mDScore;
 
             // Tiny steps would stall the count, so the score snaps to its target once the step is
-            // below 2.
-            if (Mathf.Abs(mDScore) < 2) { mScoreShowing = mScoreCur; }
+            // below 2, or once a step passes it.
+            if (Mathf.Abs(mDScore) < 2 || mScoreShowing > mScoreCur) { mScoreShowing = mScoreCur; }
+            mScoreText.text = mScoreShowing.ToString();
         }
     }
 

@@ -58,12 +58,14 @@ public class MiniGameTests
     public void JigsawPiecesDraggedToTheirPlacesStayAndTheAssembledPictureWins()
     {
         PlayerRun lRun = Play(Jigsaw, 1, s => s.mPlayerStats.mLevelStats.AddRange(Enumerable.Range(0, 3).Select(i => new PlayerStatsPerLevel(0) { mBestPlayTime = 1000f, mTotalPlayTime = 1000f })),
-            Journey.Concat(Journey.Concat(new[] { "wait 30", "show", "click ButtonCloseHelp", "wait 0.5", "drag Piece15 300,-300" }, AssembleJigsaw()), "show").Concat(LeaveWin).ToArray());
+            Journey.Concat(Journey.Concat(new[] { "wait 30", "show", "click ButtonCloseHelp", "wait 0.5", "drag Piece15 300,-300" }, AssembleJigsaw()), "show", "wait 3", "show").Concat(LeaveWin).ToArray());
         string[] lShows = Shows(lRun);
         Assert.NotNull(Line(lShows[0], "JigsawGameHelp"));
         Assert.StartsWith("04: 5", Line(lShows[0], "TextMovesLeftNo").Split('"')[1]);
         Assert.Contains("(-150, 120)", Line(lShows[1], "Piece0"));
         Assert.Contains("(150, -180)", Line(lShows[1], "Piece15"));
+        // The score counts up to 10000 a piece placed and 10000 for the picture.
+        Assert.Contains("text \"170000\"", Line(lShows[2], "TextScoreNo"));
         Assert.Equal("Tower", lRun.LastScene);
         JsonElement lSave = Save(lRun), lStats = LevelStats(lRun, Jigsaw);
         Assert.Equal(Jigsaw + 1, lSave.GetProperty("mCurLevel").GetInt32());
