@@ -159,6 +159,8 @@ public class UIWinDialogSimple : MonoBehaviour, Fadeable
         else if(mState == State.ScoreAnim)
         {
             mStateChangeTimer -= Time.deltaTime;
+            // Runs before the timer is reloaded, so the frame that ends the count writes the total.
+            UpdateScore(Time.deltaTime);
             if(mStateChangeTimer <= 0.0f)
             {
                 // Short pause after counting ends before the dialog settles in Idle.
@@ -166,8 +168,6 @@ public class UIWinDialogSimple : MonoBehaviour, Fadeable
                 mState = State.WaitStateChange;
                 mNextState = State.Idle;
             }
-
-            UpdateScore(Time.deltaTime);
         }
 
         // Background stars and title keep animating in every state, including fade-out.
