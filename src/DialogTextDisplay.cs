@@ -58,8 +58,8 @@ public class DialogTextDisplay : MonoBehaviour {
 			RectTransform dialogRect = dialogBase.GetComponent<RectTransform>();
 			dialogRect.localScale = new Vector3(0.95f, 0.9f, 1f);
 			LeanTween.scale(dialogRect, new Vector3(1f, 1f, 1f), fadeTime).setDelay(pDelay).setEase(LeanTweenType.easeOutQuad);
-			// Text slot indexes are always above 0, so this skips only the first line before any
-			// text was chosen.
+			// Text slot indexes are always above 0, and the line's slot is picked before its
+			// fade-in, so this always holds.
 			if (this.mTextDisplayedIx > 0)
 			{
 				GameObject textObj = this.mUIObjects[this.mTextDisplayedIx];
@@ -104,9 +104,6 @@ public class DialogTextDisplay : MonoBehaviour {
 		this.mUIObjects[UIIDs.TextConversation].GetComponent<Text>().text = string.Empty;
         this.mUIObjects[UIIDs.TextBig].GetComponent<Text>().text = string.Empty;
 
-		// The fade-in runs with the previous slot before the new one is picked, so it positions
-		// the old text slot.
-		this._FadeInfo(true, pTimer, 0f);
 		this.mTextDisplayedIx = UIIDs.TextConversation;
         
 		// A line with neither speaker image nor name uses the big text slot.
@@ -114,6 +111,8 @@ public class DialogTextDisplay : MonoBehaviour {
 		{
 			this.mTextDisplayedIx = UIIDs.TextBig;
 		}
+		// The fade-in runs once the slot is picked, so it brings back the slot this line uses.
+		this._FadeInfo(true, pTimer, 0f);
 
 		Text aDialogText =this.mUIObjects[this.mTextDisplayedIx].GetComponent<Text>();
 		string aLocText = LocalizationManager.GetTranslation(pDlgData.mSpeechText, true, 0, true, false, null, null);

@@ -63,9 +63,11 @@ public class VillageTests
     [Fact]
     public void StoryOfTheLevelPlaysLineByLineOnceThenShowsTheLevelInfo()
     {
-        PlayerRun lRun = Seeded(0).Run("Village", "wait 2", "show", "click StoryText", "wait 1", "click StoryText", "wait 1",
-            "show", "click StoryText", "wait 1", "show");
+        PlayerRun lRun = Seeded(0).Run("Village", "wait 2", "show", "click StoryText", "wait 1", "click StoryText", "wait 0.3",
+            "show", "wait 0.7", "show", "click StoryText", "wait 1", "show");
         Assert.Contains("StoryText (1060, 240): text \"Welcome to the village, Tester.\"", lRun.Output);
+        // The line after the big-text line fades in its own slot.
+        Assert.Matches("StoryText \\(1060, 240\\): text \"[^\"]*\" alpha 0\\.", lRun.Output);
         Assert.Contains("StoryText (1060, 240): text \"Go, the runes await.\"", lRun.Output);
         Assert.Contains("LevelHeading (960, 740): text \"Level 1\"", lRun.Output);
         Assert.Equal(1, Save(lRun).GetProperty("mCutsceneIx").GetInt32());
