@@ -288,9 +288,10 @@ public class Match3Tests
         // The fireworks spawn a modifier for each move left, and the HUD counts them down from there (the first look,
         // half a second at most after the one before, may come a few spawns late).
         for (int i = 0; i < 100 && !s.Output.Contains("text \"FIREWORKS\""); i++) { s.Send("wait 0.1", "show"); }
-        Func<string, int> lCount = pLabel => int.Parse(Regex.Match(s.Output, @"TextMovesLeft \([^)]*\): text """ + pLabel +
-            @"""\n  TextMovesLeftNo \([^)]*\): text ""(\d+)""", pLabel == "FIREWORKS" ? RegexOptions.None : RegexOptions.RightToLeft).Groups[1].Value);
-        Assert.InRange(lCount("FIREWORKS"), lCount("MOVES LEFT") - 5, lCount("MOVES LEFT") - 1);
+        const string lLabelAndCount = @"TextMovesLeft \([^)]*\): text ""{0}""\n  TextMovesLeftNo \([^)]*\): text ""(\d+)""";
+        int lFirstFireworks = int.Parse(Regex.Match(s.Output, string.Format(lLabelAndCount, "FIREWORKS")).Groups[1].Value);
+        int lMovesLeft = int.Parse(Regex.Match(s.Output, string.Format(lLabelAndCount, "MOVES LEFT"), RegexOptions.RightToLeft).Groups[1].Value);
+        Assert.InRange(lFirstFireworks, lMovesLeft - 5, lMovesLeft - 1);
         string lShow = s.WaitFor(@"WinMainDialog \([^)]*\): image WinDialog$", 20);
         Assert.Contains("Level Stats lvl = 0, mstars = ", s.Output);
         Assert.Matches(@"TextAchievName \([^)]*\): text ""\w", s.Output);
